@@ -1,0 +1,64 @@
+using UnityEngine;
+
+public class scrHUDController : MonoBehaviour
+{
+    private scrLapTimeClock objLapTimeClock;
+    private scrGameController objGameController;
+
+    private Rect recMainGUI;
+    private Texture texBackground;
+    private GUIStyle objStyleTitles;
+    private GUIStyle objStyleValues;
+    private GUIStyle objStyleValuesBig;
+    private GUIStyle objStyleTime;
+    private GUIStyle objStyleTimeMs;
+    private GUIStyle objStyleVGText;
+    private Texture[] arrPositionTextures;
+    private Texture[] arrPowerupTextures;
+
+    void OnGUI()
+    {
+        if (objGameController.PlayerHovercraftController != null)
+        {
+            Vector2 vecPivotPoint = new Vector2(Screen.width / 1680.0f, Screen.height / 1050.0f);
+            GUIUtility.ScaleAroundPivot(vecPivotPoint, new Vector2(0, 0));
+
+            GUI.DrawTexture(recMainGUI, texBackground, ScaleMode.StretchToFill, true);
+            Rect recText = new Rect(recMainGUI.x + 30, recMainGUI.y + 30, recMainGUI.width - 100,
+                                           recMainGUI.height - 60);
+            GUI.Label(recText, scrSettings.currentLanguage.strHUD_Time
+                                    + "\n" + scrSettings.currentLanguage.strHUD_Lap
+                                    + "\n" + scrSettings.currentLanguage.strHUD_Kcal, objStyleTitles);
+
+            // TIME
+            Rect recTime = new Rect(recMainGUI.x + 215, recMainGUI.y + 13, 300, 50);
+            GUI.Label(recTime, objLapTimeClock.getMinutesAndSecondsAsString(), objStyleTime);
+            Rect recTimeMs = new Rect(recMainGUI.x + 355, recMainGUI.y + 7, 100, 50);
+            GUI.Label(recTimeMs, objLapTimeClock.getMilliSecondsAsString(), objStyleTimeMs);
+
+            // LAP
+            Rect recLap = new Rect(recMainGUI.x + 215, recMainGUI.y + 77, 300, 50);
+            GUI.Label(recLap, ((objGameController.PlayerHovercraftController.CurrentLap_ < 10) ? "  " : "") + Mathf.Max(objGameController.PlayerHovercraftController.CurrentLap_, 1), objStyleValuesBig);
+            Rect recLapOutOf = new Rect(recMainGUI.x + 295, recMainGUI.y + 80, 300, 50);
+            GUI.Label(recLapOutOf, "/ " + objGameController.NumberOfLaps, objStyleValues);
+
+            // KCAL
+            Rect recKcal = new Rect(recMainGUI.x + 215, recMainGUI.y + 135, 300, 50);
+            GUI.Label(recKcal, objGameController.BurnedCalories.ToString("0000.0"), objStyleTime);
+
+            Rect recVGText = new Rect(590, 50, 500, 100);
+            GUI.Label(recVGText, scrSettings.currentLanguage.strHUD_VGText, objStyleVGText);
+
+            // Show Position
+            Rect recPosition = new Rect(1430, 780, 230, 230);
+            GUI.DrawTexture(recPosition, arrPositionTextures[objGameController.Position - 1], ScaleMode.StretchToFill);
+
+            // Show Powerup
+            if(objGameController.PlayerHovercraftController.PowerUpController_ != null)
+            {
+                Rect recPowerUp = new Rect(40, 40, 190, 190);
+                GUI.DrawTexture(recPowerUp, arrPowerupTextures[objGameController.PlayerHovercraftController.PowerUpController_.CurrentPowerUpInt], ScaleMode.StretchToFill);
+            }
+        }
+    }
+}

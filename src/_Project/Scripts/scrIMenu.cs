@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface scrIMenu {
+
+	void OnDestroy();
+	
+}
