@@ -16,19 +16,19 @@ public static class scrSettings
     public const float fTIMETOWAITRETURNMENU = 120;
     public const float fTIMETOWAITABORTGAME = 50;
     public const float fTIMETOWAITMESSAGEABORTGAME = 10;
-    public static scrILanguage currentLanguage;
-    public static string[] arrLevelNames;
-    public static string[] arrLevelSceneNames;
+    public static scrILanguage currentLanguage = scrLanDutch.GetInstance();
+    public static string[] arrLevelNames = { "Race Track", "Goldmine Valley" };
+    public static string[] arrLevelSceneNames = { scrProgramController.strLVL_GAMETRACK1, scrProgramController.strLVL_GAMETRACK2 };
     public const int iMENUWIDTH = 1680;
     public const int iMENUHEIGHT = 1050;
     #endregion
     #region FireBoltController constants
-    public static scrCameraController.CameraModes initialCameraMode;
-    public static Vector3 vecHOVER_CENTEROFMASS;
+    public static scrCameraController.CameraModes initialCameraMode = scrCameraController.CameraModes.ThirdPerson;
+    public static Vector3 vecHOVER_CENTEROFMASS = new Vector3(0f, -0.3f, 0f);
     public const bool bHOVER_FORCERESET = true;
     public const bool bHOVER_BALANCESPEED = true;
     public const bool bHOVER_AUTOBRAKE = true;
-    public static float[] arrLevelAutoBrakeFactor;
+    public static float[] arrLevelAutoBrakeFactor = { 1f, 1f };
     public const float fHOVER_MAXSPEED = 50f;
     public const float fHOVER_TURBOFACTOR = 30000f;
     public const float fHOVER_TIMETURBOLASTS = 0.7f;
@@ -83,6 +83,7 @@ public static class scrSettings
     public const int iUDPPORTNUMBER = 50015;
     public const int iLISTENPORTNUMBER = 50010;
     public const int iMAXCONNECTIONS = 8;
+    public static string strLANAnnounceAddress = "127.0.0.1";
     public const float fWAITFORSTARTCLOCK = 5f;
     public const float fSTARTPOS_XDIST = 3.35f;
     public const float fSTARTPOS_ZDIST = 1.3f;

@@ -103,6 +103,7 @@ public class scrProgramController : MonoBehaviour {
 		
 		strMainMenuMessage = "Initializing...";
 		bMultiplayerEnabled = true;
+		StartCoroutine(WaitAndOrderConnectionTest());
 
 		//More or less just for title
 		Application.LoadLevel (strLVL_MAINMENU);

@@ -13,7 +13,7 @@ public class scrCameraController : MonoBehaviour {
 	private float fMass = 5;
 	
 	public enum CameraModes {ThirdPerson, FirstPerson};
-	private CameraModes cameraMode = CameraModes.ThirdPerson;
+	private CameraModes cameraMode = scrSettings.initialCameraMode;
 
     private float fCurrentAccelerationForce;
     private Vector3 vecSpeed = Vector3.zero;
@@ -24,7 +24,7 @@ public class scrCameraController : MonoBehaviour {
 	
 	void Update() {
 		//accelerate forward at first
-        if (gameController.CurrentRaceState_ == scrGameController.RaceState.PreRace) {
+        if (gameController.CurrentRaceState_ == scrGameController.enuRaceState.NotStarted) {
             fCurrentAccelerationForce = 600;
         } else {
             fCurrentAccelerationForce = fAccelerationForce;

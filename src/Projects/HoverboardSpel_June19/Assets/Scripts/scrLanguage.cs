@@ -29,6 +29,13 @@ public abstract class scrILanguage
 			return "";	
 		}	
 	}
+	public virtual string strMenu_TestingConnection
+	{
+		get
+		{
+			return "";	
+		}	
+	}
 	public virtual string strMenu_Yes
 	{
 		get
@@ -364,6 +371,13 @@ public class scrLanDutch : scrILanguage
 		get
 		{
 			return "Verbinding maken mislukt";	
+		}	
+	}
+	public override string strMenu_TestingConnection
+	{
+		get
+		{
+			return "Verbinding testen...";	
 		}	
 	}
 	public override string strMenu_Yes
@@ -711,6 +725,13 @@ public class scrLanEnglish : scrILanguage
 		get
 		{
 			return "Connecting failed";	
+		}	
+	}
+	public override string strMenu_TestingConnection
+	{
+		get
+		{
+			return "Testing connection...";	
 		}	
 	}
 	public override string strMenu_Yes

@@ -44,7 +44,7 @@ public class scrLANBroadcast : MonoBehaviour
 				try
 				{
 					byte[] objMessage = Encoding.ASCII.GetBytes(strServerReady);
-					objUDPClient.Send(objMessage, objMessage.Length, new IPEndPoint(IPAddress.Broadcast, 50015));
+					objUDPClient.Send(objMessage, objMessage.Length, new IPEndPoint(IPAddress.Parse(scrSettings.strLANAnnounceAddress), 50015));
 					fTimeLastMessageSent = Time.time;
 				}
 				catch(Exception)
