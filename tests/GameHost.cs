@@ -10,9 +10,12 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
 	public const float fSTEP = 0.02f;
+	private readonly TextWriter objConsole = Console.Out;
+	private readonly StringWriter objPrinted = new StringWriter();
 
 	protected GameTest()
 	{
+		Console.SetOut(objPrinted);
 		EngineHost.Reset();
 		scrSettings.currentLanguage = scrLanDutch.GetInstance();
 		scrSettings.bMusicEnabled = true;
@@ -25,6 +28,9 @@ public abstract class GameTest : IDisposable
 	{
 		EngineHost.Quit();
 		EngineHost.Reset();
+		Console.SetOut(objConsole);
+		// no script threw
+		Assert.DoesNotContain("Exception: ", objPrinted.ToString());
 	}
 
 	protected static void Run(float fSeconds)

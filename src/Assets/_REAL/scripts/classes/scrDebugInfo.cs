@@ -28,5 +28,6 @@ public class scrDebugInfo : MonoBehaviour
 
     void OnGUI()
     {
+        GUI.Label(new Rect(10, 10, 200, 40), "FPS: " + iFPS, objStyle);
     }
 }

@@ -16,6 +16,58 @@ public class scrHUDController : MonoBehaviour
     private Texture[] arrPositionTextures;
     private Texture[] arrPowerupTextures;
 
+    void Start()
+    {
+        // Controllers, found as the other race scripts do
+        objGameController = ((scrProgramController)GameObject.FindGameObjectWithTag("tagProgramController").GetComponent(typeof(scrProgramController))).GameController_;
+        objLapTimeClock = objGameController.LaptimeClock_;
+
+        // Textures
+        recMainGUI = new Rect(20, 820, 480, 210);
+        texBackground = (Texture)Resources.Load("HUDTextures/texHUDBackground");
+        arrPositionTextures = new Texture[8];
+        for (int iPosition = 0; iPosition < 8; iPosition++)
+        {
+            arrPositionTextures[iPosition] = (Texture)Resources.Load("HUDTextures/texHUDPosition" + (iPosition + 1));
+        }
+        arrPowerupTextures = new Texture[4];
+        for (int iPowerup = 0; iPowerup < 4; iPowerup++)
+        {
+            arrPowerupTextures[iPowerup] = (Texture)Resources.Load("HUDTextures/texHUDPowerup" + scrPowerupController.FromIntToPowerup(iPowerup));
+        }
+
+        // Styles
+        objStyleTitles = new GUIStyle();
+        objStyleTitles.font = (Font)Resources.Load("Fonts/calibrib37");
+        objStyleTitles.alignment = TextAnchor.UpperLeft;
+        objStyleTitles.normal.textColor = Color.white;
+
+        objStyleValues = new GUIStyle();
+        objStyleValues.font = (Font)Resources.Load("Fonts/calibrib37");
+        objStyleValues.alignment = TextAnchor.UpperLeft;
+        objStyleValues.normal.textColor = Color.white;
+
+        objStyleValuesBig = new GUIStyle();
+        objStyleValuesBig.font = (Font)Resources.Load("Fonts/calibrib58");
+        objStyleValuesBig.alignment = TextAnchor.UpperLeft;
+        objStyleValuesBig.normal.textColor = Color.white;
+
+        objStyleTime = new GUIStyle();
+        objStyleTime.font = (Font)Resources.Load("Fonts/calibrib58");
+        objStyleTime.alignment = TextAnchor.UpperLeft;
+        objStyleTime.normal.textColor = Color.white;
+
+        objStyleTimeMs = new GUIStyle();
+        objStyleTimeMs.font = (Font)Resources.Load("Fonts/calibrib37");
+        objStyleTimeMs.alignment = TextAnchor.UpperLeft;
+        objStyleTimeMs.normal.textColor = Color.white;
+
+        objStyleVGText = new GUIStyle();
+        objStyleVGText.font = (Font)Resources.Load("Fonts/calibrib30");
+        objStyleVGText.alignment = TextAnchor.MiddleCenter;
+        objStyleVGText.normal.textColor = Color.white;
+    }
+
     void OnGUI()
     {
         if (objGameController.PlayerHovercraftController != null)
