@@ -119,11 +119,17 @@ public abstract class RaceTest : GameTest
 	{
 		StartToMainMenu();
 		Click("Nieuw spel");
+		ChooseAndStart(iLaps, bPowerups);
+	}
+
+	// In the single-player menu: Race Track, the laps and power-ups, then Start
+	protected static void ChooseAndStart(int iLaps, bool bPowerups)
+	{
 		DrawItem[] arrRight = Buttons("").Where(d => d.Rect.x == 1252).ToArray();
 		if (!Shows("Race Track"))
 			ClickAt(arrRight[0].Rect);
-		for (int i = 3; i < iLaps; i++)
-			ClickAt(arrRight[1].Rect);
+		for (int i = 3; i != iLaps; i += iLaps > 3 ? 1 : -1)
+			ClickAt(iLaps > 3 ? arrRight[1].Rect : arrRight[1].Rect with { x = 895 });
 		if (!bPowerups)
 			ClickAt(arrRight[2].Rect);
 		Click("START");
