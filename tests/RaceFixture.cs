@@ -8,6 +8,8 @@ using Xunit;
 public static class RaceFixture
 {
 	public const int iPOINTS = 120;
+	// The level's objects that tests touch (triggers arrive by SendMessage)
+	public static GameObject objPickup, objRoad, objCurvestone;
 
 	// Track point k on the centre line (travelling +x first, counter-clockwise)
 	public static Vector3 Point(int k)
@@ -24,9 +26,12 @@ public static class RaceFixture
 		EngineHost.AddLevel(strLevel, BuildLevel);
 		EngineHost.AddAsset("Prefabs/pfbHovercraft", Hovercraft());
 		GameObject objRocket = Child(null, "Rocket", typeof(Rigidbody), typeof(AudioSource), typeof(ParticleEmitter), typeof(NetworkView), typeof(scrRocket));
+		objRocket.tag = "tagRocket";
 		Child(objRocket, "objModel", typeof(BoxCollider));
 		EngineHost.AddAsset("Prefabs/pfbRocket", objRocket);
-		EngineHost.AddAsset("Prefabs/pfbDice", Child(null, "Dice", typeof(Rigidbody), typeof(BoxCollider), typeof(AudioSource), typeof(Renderer), typeof(NetworkView), typeof(scrDice)));
+		GameObject objDice = Child(null, "Dice", typeof(Rigidbody), typeof(BoxCollider), typeof(AudioSource), typeof(Renderer), typeof(NetworkView), typeof(scrDice));
+		objDice.tag = "tagDice";
+		EngineHost.AddAsset("Prefabs/pfbDice", objDice);
 		EngineHost.AddAsset("Prefabs/pfbExplosion", Child(null, "Explosion", typeof(AudioSource), typeof(ParticleEmitter), typeof(scrExplosion)));
 	}
 
@@ -94,12 +99,13 @@ public static class RaceFixture
 		objControl.layer = LayerMask.NameToLayer("layControlmesh");
 		((MeshCollider)objControl.collider).sharedMesh = objMesh;
 
-		GameObject objPickup = Child(null, "Pickup", typeof(AudioSource), typeof(NetworkView), typeof(scrPickupPowerup));
+		objPickup = Child(null, "Pickup", typeof(AudioSource), typeof(NetworkView), typeof(scrPickupPowerup));
 		objPickup.transform.position = Point(10) + new Vector3(0, 1, 0);
 		Child(objPickup, "Box", typeof(Renderer));
-		GameObject objCurve = Child(null, "Curvestone", typeof(BoxCollider), typeof(scrRoadFrictionDetection));
-		((scrRoadFrictionDetection)objCurve.GetComponent(typeof(scrRoadFrictionDetection))).TypeOfSurface = scrWheelFriction.enuTypeOfSurface.Curvestone;
-		Child(null, "Road", typeof(BoxCollider), typeof(scrRoadFrictionDetection));
+		objCurvestone = Child(null, "Curvestone", typeof(BoxCollider), typeof(scrRoadFrictionDetection));
+		((scrRoadFrictionDetection)objCurvestone.GetComponent(typeof(scrRoadFrictionDetection))).TypeOfSurface = scrWheelFriction.enuTypeOfSurface.Curvestone;
+		objRoad = Child(null, "Road", typeof(BoxCollider), typeof(scrRoadFrictionDetection));
+		Child(null, "Wall", typeof(BoxCollider)).tag = "tagInvisibleWall";
 	}
 }
 
@@ -141,6 +147,18 @@ public abstract class RaceTest : GameTest
 	{
 		StartRace(iLaps, bPowerups);
 		RunUntil(() => GameController.CurrentRaceState_ == scrGameController.enuRaceState.Racing, 9);
+	}
+
+	// A pickup with the random draw landing on the wanted power-up (single player: Nitro .5, Dices .1, Rocket .1 of .7)
+	protected static void PickUp(scrPowerupController.enuPowerUpType wanted)
+	{
+		float fLow = wanted == scrPowerupController.enuPowerUpType.Nitro ? 0 : wanted == scrPowerupController.enuPowerUpType.Dices ? 0.5f : 0.6f;
+		float fHigh = fLow + (wanted == scrPowerupController.enuPowerUpType.Nitro ? 0.5f : 0.1f);
+		int iSeed = Enumerable.Range(0, 1000).First(i => { double d = new System.Random(i).NextDouble() * 0.7; return d >= fLow && d < fHigh; });
+		UnityEngine.Random.InitState(iSeed);
+		RaceFixture.objPickup.SendMessage("OnTriggerEnter", Craft.collider);
+		Run(0.1f);
+		Assert.Equal(wanted, CraftController.PowerUpController_.CurrentPowerUp_);
 	}
 
 	// Moves the craft along the track points, one a fixed step, from point k for n points

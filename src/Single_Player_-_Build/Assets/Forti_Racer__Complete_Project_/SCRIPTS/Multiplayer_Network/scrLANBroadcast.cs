@@ -70,12 +70,12 @@ public class scrLANBroadcast : MonoBehaviour
 	{
 		scrHelper.DebugLog("Broadcast: Begin receive");
 		
-		objUDPClient.BeginReceive(new AsyncCallback(EndAsyncReceive), null);
+		objUDPClient.BeginReceive(new AsyncCallback(EndAsyncReceive), objUDPClient);
 	}
 	
 	void EndAsyncReceive(IAsyncResult objResult)
 	{
-		if(currentState == enuState.Searching)
+		if(currentState == enuState.Searching && objResult.AsyncState == objUDPClient)
 		{
 			scrHelper.DebugLog("Broadcast: End receive");
 		
