@@ -23,6 +23,7 @@ namespace UnityEngine
 		public static List<DrawItem> Drawn { get; private set; } = new List<DrawItem>();
 		public static bool HasQuit { get; private set; }
 		public static int FrameCount { get; private set; }
+		internal static bool BuildingLevel { get; private set; }
 
 		// Level registry: what each level's scene holds, created by the builder
 		public static void AddLevel(string strName, Action builder)
@@ -309,7 +310,15 @@ namespace UnityEngine
 			Application.loadedLevelName = strName;
 			Application.loadedLevel = lstLevelOrder.IndexOf(strName);
 			Network.LevelLoading(Application.loadedLevel);
-			dicLevels[strName]();
+			BuildingLevel = true;
+			try
+			{
+				dicLevels[strName]();
+			}
+			finally
+			{
+				BuildingLevel = false;
+			}
 			if (bSendLoaded) BroadcastMessage("OnLevelWasLoaded", Application.loadedLevel);
 		}
 

@@ -55,7 +55,14 @@ namespace UnityEngine
 
 	public class NetworkView : Behaviour
 	{
-		public NetworkViewID viewID { get; set; } = Network.NextSceneViewID();
+		// a view of a level's scene gets its id when the level is built; one added at run time on first use
+		private int iViewId = Network.NextSceneViewID();
+		public NetworkViewID viewID
+		{
+			get { if (iViewId == 0) iViewId = Network.NextRuntimeViewID(); return new NetworkViewID { iId = iViewId }; }
+			set { iViewId = value.iId; }
+		}
+		internal int RawId { get { return iViewId; } }
 		public NetworkStateSynchronization stateSynchronization { get; set; } = NetworkStateSynchronization.ReliableDeltaCompressed;
 		public Component observed { get; set; }
 
@@ -108,7 +115,7 @@ namespace UnityEngine
 		private static List<Buffered> lstBuffered = new List<Buffered>();
 		private static TcpListener objListener;
 		private static NetworkPlayer objSelf;
-		private static int iNextPlayerId, iNextViewId, iNextSceneViewId = 1;
+		private static int iNextPlayerId, iNextViewId, iNextSceneViewId, iNextRuntimeViewId = 1;
 		private static int iSession;	// links of older sessions are ignored
 		private static float fLastStateSent;
 
@@ -128,12 +135,13 @@ namespace UnityEngine
 			peerType = NetworkPeerType.Disconnected;
 			queIncoming = new ConcurrentQueue<Action>();
 			lstBuffered.Clear();
-			iNextSceneViewId = 1;
+			iNextRuntimeViewId = 1;
 			maxConnections = 32;
 		}
 
-		internal static NetworkViewID NextSceneViewID() { return new NetworkViewID { iId = iNextSceneViewId++ }; }
-		// Views of a level get the same ids on every copy
+		// The same ids on every copy: views of a level by the level and their order in it, views added at run time by their order
+		internal static int NextSceneViewID() { return EngineHost.BuildingLevel ? iNextSceneViewId++ : 0; }
+		internal static int NextRuntimeViewID() { return iNextRuntimeViewId++; }
 		internal static void LevelLoading(int iLevel) { iNextSceneViewId = 1000 * (iLevel + 1); }
 
 		// This host's address: the first IPv4 address of an interface that is up, not loopback
@@ -327,11 +335,9 @@ namespace UnityEngine
 
 		public static void CloseConnection(NetworkPlayer objTarget, bool bSendDisconnectionNotification)
 		{
+			// the player's reader then reports it gone between frames (OnPlayerDisconnected)
 			Link objLink = lstLinks.Find(l => l.objPlayer.Equals(objTarget));
-			if (objLink == null) return;
-			lstLinks.Remove(objLink);
-			objLink.Close();
-			if (isServer) EngineHost.BroadcastMessage("OnPlayerDisconnected", objTarget);
+			if (objLink != null) objLink.objClient.Close();
 		}
 
 		public static void RemoveRPCs(NetworkPlayer objPlayer) { lstBuffered.RemoveAll(b => b.iSender == objPlayer.iId); }
@@ -485,8 +491,8 @@ namespace UnityEngine
 				foreach (Component c in obj.GetComponents(typeof(NetworkView)))
 				{
 					NetworkView view = (NetworkView)c;
-					int iOwner = view.viewID.iId >= 1000000 ? view.viewID.iId / 1000000 : 1;
-					if (view.stateSynchronization == NetworkStateSynchronization.Off || !(view.observed is MonoBehaviour) || iOwner != objSelf.iId) continue;
+					int iOwner = view.RawId >= 1000000 ? view.RawId / 1000000 : 1;
+					if (view.RawId == 0 || view.stateSynchronization == NetworkStateSynchronization.Off || !(view.observed is MonoBehaviour) || iOwner != objSelf.iId) continue;
 					MemoryStream ms = new MemoryStream();
 					BinaryWriter w = new BinaryWriter(ms);
 					w.Write(MSG_STATE); w.Write(view.viewID.iId); w.Write(objSelf.iId); w.Write(time);
