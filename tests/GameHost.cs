@@ -48,6 +48,18 @@ public abstract class GameTest : IDisposable
 		}
 	}
 
+	// Frames in real time, for races with another copy of the game
+	protected static void RunRealTime(Func<bool> condition, float fMaxSeconds)
+	{
+		System.Diagnostics.Stopwatch objClock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 1; !condition(); i++)
+		{
+			Assert.True(i * fSTEP < fMaxSeconds, "condition not met in " + fMaxSeconds + " s");
+			EngineHost.Frame(fSTEP);
+			System.Threading.Thread.Sleep(Math.Max(0, (int)(i * fSTEP * 1000 - objClock.ElapsedMilliseconds)));
+		}
+	}
+
 	protected static scrProgramController ProgramController
 	{
 		get { return (scrProgramController)GameObject.FindGameObjectWithTag("tagProgramController").GetComponent(typeof(scrProgramController)); }
@@ -109,9 +121,12 @@ public abstract class GameTest : IDisposable
 // Runs the built start as the player does, fed typed commands; optionally inside a network namespace
 public static class PlayerProcess
 {
-	public static System.Diagnostics.Process Start(string strPrefix, string strCommands, string strAnnounce = null)
+	// The test helper PeerHost: the game with the race fixture
+	public static string PeerHost { get { return typeof(Program).Assembly.Location.Replace("/tests/bin/", "/tests/PeerHost/bin/").Replace("Game.dll", "PeerHost.dll"); } }
+
+	public static System.Diagnostics.Process Start(string strPrefix, string strCommands, string strAnnounce = null, string strGame = null)
 	{
-		string strGame = typeof(Program).Assembly.Location;
+		strGame = strGame ?? typeof(Program).Assembly.Location;
 		System.Diagnostics.ProcessStartInfo objInfo = new System.Diagnostics.ProcessStartInfo("bash", "-c \"" + strPrefix + " dotnet " + strGame + "\"")
 		{
 			RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false

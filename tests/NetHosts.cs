@@ -11,7 +11,14 @@ public sealed class NetHosts : IDisposable
 
 	public NetHosts()
 	{
-		Dispose();
+		// a namespace goes when its last process has: wait for the links of an earlier run to go
+		for (int i = 0; i < 50; i++)
+		{
+			Dispose();
+			if (Ip("link show hovv1", false) != 0 && Ip("link show hovv2", false) != 0)
+				break;
+			System.Threading.Thread.Sleep(100);
+		}
 		Ip("link add hovbr type bridge");
 		Ip("addr add 10.77.0.1/24 brd + dev hovbr");
 		Ip("link set hovbr up");
@@ -41,6 +48,15 @@ public sealed class NetHosts : IDisposable
 	{
 		Ip("netns del hov1", false);
 		Ip("netns del hov2", false);
+		Ip("link del hovv1", false);
+		Ip("link del hovv2", false);
 		Ip("link del hovbr", false);
+	}
+
+	// Ends a copy started in a namespace, with its children
+	public static void End(Process p)
+	{
+		if (!p.HasExited) p.Kill(true);
+		p.WaitForExit();
 	}
 }

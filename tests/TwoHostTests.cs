@@ -15,7 +15,17 @@ public class TwoHostTests
 		{
 			System.Diagnostics.Process objServer = PlayerProcess.Start(NetHosts.Prefix(1), "wait 7\nkey Space\nwait 4\nclick 845 444\nwait 8\nscreen\nclick 1187 750\nwait 4\nclick 1015 962\nwait 4\nscreen\nquit\n", NetHosts.strBROADCAST);
 			System.Diagnostics.Process objClient = PlayerProcess.Start(NetHosts.Prefix(2), "wait 7\nkey Space\nwait 7\nscreen\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nscreen\nwait 4\nscreen\nwait 5\nquit\n", NetHosts.strBROADCAST);
-			string strServer = PlayerProcess.Output(objServer, 60), strClient = PlayerProcess.Output(objClient, 60);
+			string strServer, strClient;
+			try
+			{
+				strServer = PlayerProcess.Output(objServer, 60);
+				strClient = PlayerProcess.Output(objClient, 60);
+			}
+			finally
+			{
+				NetHosts.End(objServer);
+				NetHosts.End(objClient);
+			}
 			string[] arrServer = Screens(strServer), arrClient = Screens(strClient);
 			// the client clicks Join every second until it is enabled (the copies' clocks may start apart)
 		// the client's main menu found the server: Join enabled
@@ -48,7 +58,17 @@ public class TwoHostTests
 		{
 			System.Diagnostics.Process objServer = PlayerProcess.Start(NetHosts.Prefix(1), "wait 7\nkey Space\nwait 4\nclick 845 444\nwait 9\nscreen\nwait 7\nscreen\nclick 134 957\nwait 3\nquit\n", NetHosts.strBROADCAST);
 			System.Diagnostics.Process objClient = PlayerProcess.Start(NetHosts.Prefix(2), "wait 7\nkey Space\nwait 6\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nscreen\nclick 134 957\nwait 3\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 8\nscreen\nquit\n", NetHosts.strBROADCAST);
-			string strServer = PlayerProcess.Output(objServer, 60), strClient = PlayerProcess.Output(objClient, 60);
+			string strServer, strClient;
+			try
+			{
+				strServer = PlayerProcess.Output(objServer, 60);
+				strClient = PlayerProcess.Output(objClient, 60);
+			}
+			finally
+			{
+				NetHosts.End(objServer);
+				NetHosts.End(objClient);
+			}
 			string[] arrServer = Screens(strServer), arrClient = Screens(strClient);
 			Assert.Contains("\"Speler 2\"", arrClient[0]);
 			// the client left: the server's lobby dropped it; it came back under the same number

@@ -106,7 +106,7 @@ namespace UnityEngine
 			return lst;
 		}
 
-		private static void CallStarts()
+		internal static void CallStarts()
 		{
 			foreach (MonoBehaviour mb in Behaviours(false))
 			{

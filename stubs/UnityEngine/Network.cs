@@ -484,7 +484,12 @@ namespace UnityEngine
 		// Main thread, between frames: incoming traffic, then the state of the views this copy owns (15 a second)
 		internal static void Pump()
 		{
-			while (queIncoming.TryDequeue(out Action a)) a();
+			// scripts added by an earlier message get their Start before the next one reaches them
+			while (queIncoming.TryDequeue(out Action a))
+			{
+				EngineHost.CallStarts();
+				a();
+			}
 			if ((!isServer && !isClient) || lstLinks.Count == 0 || Time.time < fLastStateSent + 1f / 15f) return;
 			fLastStateSent = Time.time;
 			foreach (GameObject obj in EngineHost.SceneObjects())
