@@ -50,11 +50,12 @@ public class NetworkRaceTests : RaceTest
 	private static int[] Numbers() { return NetworkController.ListPlayers_.Select(p => p.iNumber).OrderBy(i => i).ToArray(); }
 
 	[Fact]
-	public void RaceWithOpponentPositionsFinishTimesAndRestart()
+	public void RaceWithOpponentPositionsFinishTimesRestartAndLeaving()
 	{
 		CreateServer();
 		System.Diagnostics.Process objPeer = PlayerProcess.Start(NetHosts.Prefix(1),
-			"until texMenuMainButton2\nclick 845 574\nuntil GO!\nwait 3\ndrive 118 100\nscreen\ndrive 218 24\nuntil Speel samen\nscreen\nuntil GO!\nwait 2\nquit\n", null, PlayerProcess.PeerHost);
+			"until texMenuMainButton2\nclick 845 574\nuntil GO!\nwait 3\ndrive 118 100\nscreen\ndrive 218 24\nuntil Speel samen\nscreen\n" +
+			"until De verbinding met de andere spelers is verloren gegaan\nscreen\nclick 835 545\nuntil texMenuMainButton2\nclick 845 574\nuntil GO!\nwait 2\nquit\n", null, PlayerProcess.PeerHost);
 		try
 		{
 			RunRealTime(() => NetworkController.ListPlayers_.Count == 2 && NetworkController.ListPlayers_.All(p => p.strName != null), 40);
@@ -91,8 +92,20 @@ public class NetworkRaceTests : RaceTest
 			Click("SPEEL OPNIEUW");
 			RunRealTime(() => ProgramController.ProgramState_ == scrProgramController.enuProgramState.MultiPlayerLobby, 2);
 			Assert.Equal(scrLANBroadcast.enuState.Announcing, NetworkController._LANBroadcast.currentState);
-			// again; the opponent leaves during the race: removed, with its craft
+			// again: the server leaves with Yes on the warning, the race stops for everyone
 			RunRealTime(() => Shows("START"), 5);
+			LobbyStart();
+			RunRealTime(() => GameObject.FindGameObjectWithTag("tagOpponent") != null, 25);
+			Tap(KeyCode.Escape);
+			Click("NAAR MENU");
+			Click("JA");
+			Run(0.1f);
+			Assert.Equal(scrProgramController.enuProgramState.MainMenu, ProgramController.ProgramState_);
+			Assert.Equal(NetworkPeerType.Disconnected, Network.peerType);
+			// a new game; the opponent leaves during the race: removed, with its craft
+			RunRealTime(() => ProgramController.NetworkController_._LANBroadcast.currentState == scrLANBroadcast.enuState.Searching, 3);
+			Click("Nieuw spel", 1);
+			RunRealTime(() => NetworkController.ListPlayers_.Count == 2 && NetworkController.ListPlayers_.All(p => p.strName != null), 30);
 			LobbyStart();
 			RunRealTime(() => GameObject.FindGameObjectWithTag("tagOpponent") != null, 25);
 			objOpponent = GameObject.FindGameObjectWithTag("tagOpponent");
@@ -102,6 +115,7 @@ public class NetworkRaceTests : RaceTest
 			string[] arrScreens = strPeer.Split("done screen");
 			Assert.Contains("texHUDPosition1", arrScreens[0]);
 			Assert.Contains("\"Speel samen\"", arrScreens[1]);
+			Assert.Contains("Window (525,300,610,360)", arrScreens[2]);
 			Assert.DoesNotContain("Exception", strPeer);
 		}
 		finally
