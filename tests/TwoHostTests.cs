@@ -8,27 +8,33 @@ public class TwoHostTests
 	// The screens a copy printed, in order
 	private static string[] Screens(string strOut) { return Regex.Split(strOut, "-- screen at ").Skip(1).Select(s => s.Substring(0, s.IndexOf("-- end of screen --"))).ToArray(); }
 
+	// The server on one test host, the client on the other, fed their commands at the same time
+	private static void RunPair(string strServerCommands, string strClientCommands, out string strServer, out string strClient)
+	{
+		System.Diagnostics.Process objServer = PlayerProcess.Start(NetHosts.Prefix(1), strServerCommands, NetHosts.strBROADCAST);
+		System.Diagnostics.Process objClient = PlayerProcess.Start(NetHosts.Prefix(2), strClientCommands, NetHosts.strBROADCAST);
+		try
+		{
+			strServer = PlayerProcess.Output(objServer, 60);
+			strClient = PlayerProcess.Output(objClient, 60);
+		}
+		finally
+		{
+			NetHosts.End(objServer);
+			NetHosts.End(objClient);
+		}
+	}
+
 	[Fact]
 	public void CreateFindJoinSettingsAndStart()
 	{
 		using (NetHosts objHosts = new NetHosts())
 		{
-			System.Diagnostics.Process objServer = PlayerProcess.Start(NetHosts.Prefix(1), "wait 7\nkey Space\nwait 4\nclick 845 444\nwait 8\nscreen\nclick 1187 750\nwait 4\nclick 1015 962\nwait 4\nscreen\nquit\n", NetHosts.strBROADCAST);
-			System.Diagnostics.Process objClient = PlayerProcess.Start(NetHosts.Prefix(2), "wait 7\nkey Space\nwait 7\nscreen\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nscreen\nwait 4\nscreen\nwait 5\nquit\n", NetHosts.strBROADCAST);
 			string strServer, strClient;
-			try
-			{
-				strServer = PlayerProcess.Output(objServer, 60);
-				strClient = PlayerProcess.Output(objClient, 60);
-			}
-			finally
-			{
-				NetHosts.End(objServer);
-				NetHosts.End(objClient);
-			}
+			RunPair("wait 7\nkey Space\nwait 4\nclick 845 444\nwait 8\nscreen\nclick 1187 750\nwait 4\nclick 1015 962\nwait 4\nscreen\nquit\n",
+				"wait 7\nkey Space\nwait 7\nscreen\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nscreen\nwait 4\nscreen\nwait 5\nquit\n", out strServer, out strClient);
 			string[] arrServer = Screens(strServer), arrClient = Screens(strClient);
-			// the client clicks Join every second until it is enabled (the copies' clocks may start apart)
-		// the client's main menu found the server: Join enabled
+			// the client's main menu found the server: Join enabled (it clicks Join every second, as the copies' clocks may start apart)
 			Assert.Contains("Button (600,490,490,168) \"Doe mee\" texMenuMainButton2\n", arrClient[0]);
 			// both lobbies list both players; the server's own slot first
 			foreach (string strLobby in new[] { arrServer[0], arrClient[1] })
@@ -56,19 +62,9 @@ public class TwoHostTests
 	{
 		using (NetHosts objHosts = new NetHosts())
 		{
-			System.Diagnostics.Process objServer = PlayerProcess.Start(NetHosts.Prefix(1), "wait 7\nkey Space\nwait 4\nclick 845 444\nwait 9\nscreen\nwait 7\nscreen\nclick 134 957\nwait 3\nquit\n", NetHosts.strBROADCAST);
-			System.Diagnostics.Process objClient = PlayerProcess.Start(NetHosts.Prefix(2), "wait 7\nkey Space\nwait 6\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nscreen\nclick 134 957\nwait 3\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 8\nscreen\nquit\n", NetHosts.strBROADCAST);
 			string strServer, strClient;
-			try
-			{
-				strServer = PlayerProcess.Output(objServer, 60);
-				strClient = PlayerProcess.Output(objClient, 60);
-			}
-			finally
-			{
-				NetHosts.End(objServer);
-				NetHosts.End(objClient);
-			}
+			RunPair("wait 7\nkey Space\nwait 4\nclick 845 444\nwait 9\nscreen\nwait 7\nscreen\nclick 134 957\nwait 3\nquit\n",
+				"wait 7\nkey Space\nwait 6\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nscreen\nclick 134 957\nwait 3\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 1\nclick 845 574\nwait 8\nscreen\nquit\n", out strServer, out strClient);
 			string[] arrServer = Screens(strServer), arrClient = Screens(strClient);
 			Assert.Contains("\"Speler 2\"", arrClient[0]);
 			// the client left: the server's lobby dropped it; it came back under the same number

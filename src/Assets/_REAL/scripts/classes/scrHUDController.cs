@@ -36,31 +36,19 @@ public class scrHUDController : MonoBehaviour
             arrPowerupTextures[iPowerup] = (Texture)Resources.Load("HUDTextures/texHUDPowerup" + scrPowerupController.FromIntToPowerup(iPowerup));
         }
 
-        // Styles
+        // Styles: titles and small values, big values and the time
         objStyleTitles = new GUIStyle();
         objStyleTitles.font = (Font)Resources.Load("Fonts/calibrib37");
         objStyleTitles.alignment = TextAnchor.UpperLeft;
         objStyleTitles.normal.textColor = Color.white;
-
-        objStyleValues = new GUIStyle();
-        objStyleValues.font = (Font)Resources.Load("Fonts/calibrib37");
-        objStyleValues.alignment = TextAnchor.UpperLeft;
-        objStyleValues.normal.textColor = Color.white;
-
-        objStyleValuesBig = new GUIStyle();
-        objStyleValuesBig.font = (Font)Resources.Load("Fonts/calibrib58");
-        objStyleValuesBig.alignment = TextAnchor.UpperLeft;
-        objStyleValuesBig.normal.textColor = Color.white;
+        objStyleValues = objStyleTitles;
+        objStyleTimeMs = objStyleTitles;
 
         objStyleTime = new GUIStyle();
         objStyleTime.font = (Font)Resources.Load("Fonts/calibrib58");
         objStyleTime.alignment = TextAnchor.UpperLeft;
         objStyleTime.normal.textColor = Color.white;
-
-        objStyleTimeMs = new GUIStyle();
-        objStyleTimeMs.font = (Font)Resources.Load("Fonts/calibrib37");
-        objStyleTimeMs.alignment = TextAnchor.UpperLeft;
-        objStyleTimeMs.normal.textColor = Color.white;
+        objStyleValuesBig = objStyleTime;
 
         objStyleVGText = new GUIStyle();
         objStyleVGText.font = (Font)Resources.Load("Fonts/calibrib30");
