@@ -15,7 +15,7 @@ using System.Threading;
 namespace UnityEngine
 {
 	public enum NetworkPeerType { Disconnected, Server, Client, Connecting }
-	public enum RPCMode { Server, Others, All, OthersBuffered, AllBuffered }
+	public enum RPCMode { Server, Others, All, AllBuffered }
 	public enum NetworkStateSynchronization { Off, ReliableDeltaCompressed, Unreliable }
 	public enum NetworkDisconnection { LostConnection, Disconnected }
 	public enum NetworkConnectionError { NoError, ConnectionFailed, TooManyConnectedPlayers, AlreadyConnectedToAnotherServer }
@@ -79,8 +79,6 @@ namespace UnityEngine
 		public bool isReading { get { return objReader != null; } }
 		public bool isWriting { get { return objWriter != null; } }
 		public void Serialize(ref float f) { if (isReading) f = objReader.ReadSingle(); else objWriter.Write(f); }
-		public void Serialize(ref int i) { if (isReading) i = objReader.ReadInt32(); else objWriter.Write(i); }
-		public void Serialize(ref bool b) { if (isReading) b = objReader.ReadBoolean(); else objWriter.Write(b); }
 		public void Serialize(ref Vector3 v) { Serialize(ref v.x); Serialize(ref v.y); Serialize(ref v.z); }
 		public void Serialize(ref Quaternion q) { Serialize(ref q.x); Serialize(ref q.y); Serialize(ref q.z); Serialize(ref q.w); }
 	}
@@ -137,6 +135,7 @@ namespace UnityEngine
 			lstBuffered.Clear();
 			iNextRuntimeViewId = 1;
 			maxConnections = 32;
+			strHostAddress = null;
 		}
 
 		// The same ids on every copy: views of a level by the level and their order in it, views added at run time by their order
@@ -144,8 +143,10 @@ namespace UnityEngine
 		internal static int NextRuntimeViewID() { return iNextRuntimeViewId++; }
 		internal static void LevelLoading(int iLevel) { iNextSceneViewId = 1000 * (iLevel + 1); }
 
-		// This host's address: the first IPv4 address of an interface that is up, not loopback
-		internal static string HostAddress()
+		// This host's address: the first IPv4 address of an interface that is up, not loopback (looked up once)
+		private static string strHostAddress;
+		internal static string HostAddress() { return strHostAddress ?? (strHostAddress = FindHostAddress()); }
+		private static string FindHostAddress()
 		{
 			foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
 			{
@@ -380,7 +381,7 @@ namespace UnityEngine
 		// Server: hand an RPC on to the clients it is meant for, keep it when buffered
 		private static void Route(byte[] arrMessage, int iMode, int iTarget, int iSender)
 		{
-			if (iMode == (int)RPCMode.AllBuffered || iMode == (int)RPCMode.OthersBuffered) lstBuffered.Add(new Buffered { iSender = iSender, arrMessage = arrMessage });
+			if (iMode == (int)RPCMode.AllBuffered) lstBuffered.Add(new Buffered { iSender = iSender, arrMessage = arrMessage });
 			foreach (Link l in lstLinks.ToArray())
 			{
 				if (l.objPlayer.iId == iSender) continue;
