@@ -4,9 +4,13 @@ using Xunit;
 
 public class ConnectionTests : GameTest
 {
-	[Fact]
-	public void ConnectionOkShowsMultiplayerButtons()
+	[Theory]
+	[InlineData(null)]
+	[InlineData("192.168.1.20")]	// a private address: the tester reports a NAT type
+	public void ConnectionOkShowsMultiplayerButtons(string strHostAddress)
 	{
+		if (strHostAddress != null)
+			typeof(Network).GetField("strHostAddress", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, strHostAddress);
 		StartToMainMenu();
 		Assert.Equal("Initializing...", ProgramController.MainMenuMessage);
 		RunUntil(() => ProgramController.MainMenuMessage == "Connection OK", 2);

@@ -22,7 +22,8 @@ namespace UnityEngine
 	public enum ConnectionTesterStatus
 	{
 		Error, Undetermined, PrivateIPNoNATPunchthrough, PrivateIPHasNATPunchThrough,
-		PublicIPIsConnectable, PublicIPPortBlocked, PublicIPNoServerStarted
+		PublicIPIsConnectable, PublicIPPortBlocked, PublicIPNoServerStarted,
+		LimitedNATPunchthroughPortRestricted, LimitedNATPunchthroughSymmetric, NATpunchthroughFullCone, NATpunchthroughAddressRestrictedCone
 	}
 
 	public struct NetworkPlayer
@@ -165,7 +166,8 @@ namespace UnityEngine
 			if (strAddress == "127.0.0.1") return ConnectionTesterStatus.Error;
 			byte[] b = IPAddress.Parse(strAddress).GetAddressBytes();
 			bool bPrivate = b[0] == 10 || (b[0] == 172 && b[1] >= 16 && b[1] < 32) || (b[0] == 192 && b[1] == 168) || (b[0] == 169 && b[1] == 254);
-			if (bPrivate) return ConnectionTesterStatus.PrivateIPNoNATPunchthrough;
+			// a private address is behind a NAT, whose type can't be probed here: taken as full cone (the PrivateIP results are no longer given)
+			if (bPrivate) return ConnectionTesterStatus.NATpunchthroughFullCone;
 			return isServer ? ConnectionTesterStatus.PublicIPIsConnectable : ConnectionTesterStatus.PublicIPNoServerStarted;
 		}
 

@@ -103,6 +103,10 @@ public class scrConnectionController : MonoBehaviour
 		case ConnectionTesterStatus.PublicIPIsConnectable:
 		case ConnectionTesterStatus.PublicIPPortBlocked:
 		case ConnectionTesterStatus.PublicIPNoServerStarted:
+		case ConnectionTesterStatus.LimitedNATPunchthroughPortRestricted:
+		case ConnectionTesterStatus.LimitedNATPunchthroughSymmetric:
+		case ConnectionTesterStatus.NATpunchthroughFullCone:
+		case ConnectionTesterStatus.NATpunchthroughAddressRestrictedCone:
 			this.currentConnectionStatus = ConnectionStatus.OK;
 			this.bDoTest = false;
 			this.delWhenTestFinished(this.currentConnectionStatus);
