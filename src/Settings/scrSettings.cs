@@ -32,7 +32,7 @@ public static class scrSettings
     public const float fHOVER_MAXSPEED = 50f;
     public const float fHOVER_TURBOFACTOR = 30000f;
     public const float fHOVER_TIMETURBOLASTS = 0.7f;
-    public const float fHOVER_WHEELHEIGHT = 0f - 0.2f;
+    public const float fHOVER_WHEELHEIGHT = -0.2f;
     public const float fHOVER_WHEELRADIUS = 0.2f;
     public const float fHOVER_WHEELMASS = 1.1f;
     public const float fHOVER_WHEELSUSPDISTANCE = 0.1f;

@@ -125,13 +125,13 @@ public class scrConnectionController : MonoBehaviour
 	{
 		scrHelper.DebugLog("Connection: Create server");
 		this.delWhenServerInitialized = delFunctionToCall;
-		Network.InitializeServer(iMaxConnections, 50010);
+		Network.InitializeServer(iMaxConnections, scrSettings.iLISTENPORTNUMBER);
 	}
 
 	public void JoinServer(string strIpOfServer, delJoinedServer delFunctionToCall)
 	{
 		scrHelper.DebugLog("Connection: Join server");
 		this.delWhenJoinedServer = delFunctionToCall;
-		Network.Connect(strIpOfServer, 50010);
+		Network.Connect(strIpOfServer, scrSettings.iLISTENPORTNUMBER);
 	}
 }

@@ -10,7 +10,7 @@ public class scrDice : MonoBehaviour {
 		// Audio source setup
 		objAudioSource1 = this.gameObject.audio;
 		objAudioSource1.volume = (scrSettings.bSoundeffectsEnabled)
-			? 1 : 0;
+			? scrSettings.fSOUNDEFFECTSVOLUME : 0;
 
 		// Audio sound setup
 		sndCollision = (AudioClip)Resources.Load("Audio/Sound/sndImpact1");

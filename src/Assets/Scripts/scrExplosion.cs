@@ -11,7 +11,7 @@ public class scrExplosion : MonoBehaviour {
 
 		// Setup playing of sound
 		this.audio.volume = (scrSettings.bSoundeffectsEnabled)
-			? 1 : 0;
+			? scrSettings.fSOUNDEFFECTSVOLUME : 0;
 
 		sndExplosion = (AudioClip)Resources.Load("Audio/Sound/sndRocketExplosion");
 		this.audio.clip = sndExplosion;

@@ -56,13 +56,13 @@ public class scrHelpMenuController : MonoBehaviour, scrIMenu {
 	}
 
 	void OnGUI () {
-		GUIUtility.ScaleAroundPivot(new Vector2(Screen.width / 1680.0f, Screen.height / 1050.0f), new Vector2(0, 0));
+		GUIUtility.ScaleAroundPivot(new Vector2(Screen.width / (float)scrSettings.iMENUWIDTH, Screen.height / (float)scrSettings.iMENUHEIGHT), new Vector2(0, 0));
 
 		if (iCurrentScreenNumber == 1) {
-			Rect rectMenuBackground = new Rect(0, 0, 1680, 1050);
+			Rect rectMenuBackground = new Rect(0, 0, scrSettings.iMENUWIDTH, scrSettings.iMENUHEIGHT);
 			GUI.DrawTexture(rectMenuBackground, scrSettings.currentLanguage.texHelp1, ScaleMode.ScaleToFit);
 		} else if (iCurrentScreenNumber == 2) {
-			Rect rectMenuBackground = new Rect(0, 0, 1680, 1050);
+			Rect rectMenuBackground = new Rect(0, 0, scrSettings.iMENUWIDTH, scrSettings.iMENUHEIGHT);
 			GUI.DrawTexture(rectMenuBackground, scrSettings.currentLanguage.texHelp2, ScaleMode.ScaleToFit);
 		}
 	}

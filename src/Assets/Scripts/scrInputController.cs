@@ -158,7 +158,7 @@ public class scrInputController : MonoBehaviour
 		//Abort game if nobody has played for 50 seconds (and singleplayer) and display message
 		if (programController.GameController_ != null)
 		 if (programController.GameController_.CurrentRaceState_ == scrGameController.enuRaceState.Racing)
-		  if (Time.time > fTimeOfLastInput + 50.0f)
+		  if (Time.time > fTimeOfLastInput + scrSettings.fTIMETOWAITABORTGAME)
 		   if(Network.peerType != NetworkPeerType.Server || programController.NetworkController_.ListPlayers_.Count < 2)
 		    if (!bReportedAbortGame)
 		    {
@@ -167,7 +167,7 @@ public class scrInputController : MonoBehaviour
 		    }
 		
 		//Return to menu if nobody has played for long time
-		if (Time.time > fTimeOfLastInput + 120.0f)
+		if (Time.time > fTimeOfLastInput + scrSettings.fTIMETOWAITRETURNMENU)
 		 if (Network.peerType != NetworkPeerType.Server || programController.NetworkController_.ListPlayers_.Count < 2)
 		  if (!bReportedReturnMenu)
 		  {
@@ -188,7 +188,7 @@ public class scrInputController : MonoBehaviour
 		//Display message at the end of the race for restart information (single/server)
 		if (programController.GameController_ != null)
 		 if (programController.GameController_.CurrentRaceState_ == scrGameController.enuRaceState.Racing)
-		  if (Time.time > fTimeOfLastInput + 50.0f - 10)
+		  if (Time.time > fTimeOfLastInput + scrSettings.fTIMETOWAITABORTGAME - scrSettings.fTIMETOWAITMESSAGEABORTGAME)
 		   if(Network.peerType != NetworkPeerType.Server || programController.NetworkController_.ListPlayers_.Count < 2)
 		   {
 				Vector2 scaleX, scaleY;
@@ -199,7 +199,7 @@ public class scrInputController : MonoBehaviour
 				Rect rectHeader = new Rect (540.0f, 350.0f, 600.0f, 100.0f);
 				GUI.Label(rectHeader, scrSettings.currentLanguage.strGame_StillPlaying, objStyleNoInputHeader);
 				Rect rectContent = new Rect (540.0f, 450.0f, 600.0f, 500.0f);
-				GUI.Label(rectContent, scrSettings.currentLanguage.strGame_AbortingP1+"\n"+Mathf.Ceil(50.0f - (Time.time - fTimeOfLastInput))+"\n"+scrSettings.currentLanguage.strGame_AbortingP2, objStyleNoInputContent);
+				GUI.Label(rectContent, scrSettings.currentLanguage.strGame_AbortingP1+"\n"+Mathf.Ceil(scrSettings.fTIMETOWAITABORTGAME - (Time.time - fTimeOfLastInput))+"\n"+scrSettings.currentLanguage.strGame_AbortingP2, objStyleNoInputContent);
 		   }
 	}
 	

@@ -113,13 +113,13 @@ public class scrLobbyController : MonoBehaviour, scrIMenu {
 	}
 	
 	void OnGUI () {
-		GUIUtility.ScaleAroundPivot(new Vector2(Screen.width / 1680.0f, Screen.height / 1050.0f), new Vector2(0, 0));
+		GUIUtility.ScaleAroundPivot(new Vector2(Screen.width / (float)scrSettings.iMENUWIDTH, Screen.height / (float)scrSettings.iMENUHEIGHT), new Vector2(0, 0));
 
 		Rect rectLevelImage = new Rect(0, 0, 850, 850);
 		GUI.DrawTexture(rectLevelImage, arrTexLevels[objSettingbarTrack.currentChoice], ScaleMode.ScaleToFit);
 		
 		// Draw background
-		Rect rectMenuBackground = new Rect(0, 0, 1680, 1050);
+		Rect rectMenuBackground = new Rect(0, 0, scrSettings.iMENUWIDTH, scrSettings.iMENUHEIGHT);
 		GUI.DrawTexture(rectMenuBackground, texBackground, ScaleMode.ScaleToFit);
 		
 		// Titelbalk

@@ -176,7 +176,7 @@ public class scrMainMenuController : MonoBehaviour, scrIMenu
 		}
 		
 		//If music is on and last input was too long ago:
-		if(bMusicIsOn && Time.time > fTimeOfLastInput + 45f)
+		if(bMusicIsOn && Time.time > fTimeOfLastInput + scrSettings.fTIMEAFTERSTOPMUSIC)
 		{
 			//Turn music off
 			TurnMusicOff();
@@ -186,11 +186,11 @@ public class scrMainMenuController : MonoBehaviour, scrIMenu
 	private void OnGUI()
 	{
 		//Scale everything to supported resolution
-		GUIUtility.ScaleAroundPivot(new Vector2((Screen.width / 1680f), (Screen.height / 1050f)), new Vector2(0, 0));
+		GUIUtility.ScaleAroundPivot(new Vector2((Screen.width / (float)scrSettings.iMENUWIDTH), (Screen.height / (float)scrSettings.iMENUHEIGHT)), new Vector2(0, 0));
 		
 		//Draw background
-        GUI.DrawTexture(new Rect(0, 0, 1680f, 1050f), texBackgroundGame, ScaleMode.ScaleToFit, false);
-		GUI.DrawTexture(new Rect(0, 0, 1680f, 1050f), texBackgroundMenu, ScaleMode.ScaleToFit);
+        GUI.DrawTexture(new Rect(0, 0, scrSettings.iMENUWIDTH, scrSettings.iMENUHEIGHT), texBackgroundGame, ScaleMode.ScaleToFit, false);
+		GUI.DrawTexture(new Rect(0, 0, scrSettings.iMENUWIDTH, scrSettings.iMENUHEIGHT), texBackgroundMenu, ScaleMode.ScaleToFit);
         GUI.DrawTexture(new Rect(30, 910, texLogoVG.width, texLogoVG.height), texLogoVG, ScaleMode.ScaleToFit);
 		
 		GUI.Label(new Rect(890, 190, 350, 35), scrSettings.currentLanguage.strMenuMain_TextSinglePlayer, objStyleText);

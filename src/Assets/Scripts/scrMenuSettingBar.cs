@@ -161,7 +161,7 @@ public class scrMenuSettingBar : MonoBehaviour
 		if(currentState == enuSettingBarState.Invisible) {return;}
 		
 		//Scale everything to supported resolution
-		GUIUtility.ScaleAroundPivot(new Vector2((Screen.width / 1680f), (Screen.height / 1050f)), new Vector2(0, 0));
+		GUIUtility.ScaleAroundPivot(new Vector2((Screen.width / (float)scrSettings.iMENUWIDTH), (Screen.height / (float)scrSettings.iMENUHEIGHT)), new Vector2(0, 0));
 		
 		//Draw title
 		GUI.Label(new Rect(vecPosition.x, vecPosition.y, 407, 35), strTitle, objStyleTitle);

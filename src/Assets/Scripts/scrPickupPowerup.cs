@@ -13,7 +13,7 @@ public class scrPickupPowerup : MonoBehaviour {
 	void Start () {
 		// Audio source setup
 		this.audio.volume = (scrSettings.bSoundeffectsEnabled)
-			? 1 : 0;
+			? scrSettings.fSOUNDEFFECTSVOLUME : 0;
 
 		// Setup of gameController
 		gameController = ((scrProgramController)GameObject.FindGameObjectWithTag("tagProgramController").GetComponent(typeof(scrProgramController))).GameController_;

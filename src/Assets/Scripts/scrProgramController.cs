@@ -90,8 +90,8 @@ public class scrProgramController : MonoBehaviour {
 		objAudioSource1 = (AudioSource) this.GetComponents(typeof(AudioSource))[0];
 		objAudioSource2 = (AudioSource) this.GetComponents(typeof(AudioSource))[1];
 		//Set values from savedgame
-		objAudioSource1.volume = (scrSettings.bMusicEnabled == false) ? 0.0f : 0.7f;
-		objAudioSource2.volume = (scrSettings.bSoundeffectsEnabled == false) ? 0.0f : 1.0f;
+		objAudioSource1.volume = (scrSettings.bMusicEnabled == false) ? 0.0f : scrSettings.fMUSICVOLUME;
+		objAudioSource2.volume = (scrSettings.bSoundeffectsEnabled == false) ? 0.0f : scrSettings.fSOUNDEFFECTSVOLUME;
 		objAudioSource1.loop = true;
 	}
 
@@ -316,7 +316,7 @@ public class scrProgramController : MonoBehaviour {
 		scrSettings.bSoundeffectsEnabled=!scrSettings.bSoundeffectsEnabled;
 		if (scrSettings.bSoundeffectsEnabled)
 		{
-			objAudioSource2.volume = 1.0f;
+			objAudioSource2.volume = scrSettings.fSOUNDEFFECTSVOLUME;
 		}
 		else
 		{
@@ -328,7 +328,7 @@ public class scrProgramController : MonoBehaviour {
 		scrSettings.bMusicEnabled=!scrSettings.bMusicEnabled;
 		if (scrSettings.bMusicEnabled)
 		{
-			objAudioSource1.volume = 0.7f;
+			objAudioSource1.volume = scrSettings.fMUSICVOLUME;
 		}
 		else
 		{

@@ -14,7 +14,7 @@ public class scrRocket : MonoBehaviour {
 
 		// Audio source setup
 		this.audio.volume = (scrSettings.bSoundeffectsEnabled)
-			? 1 : 0;
+			? scrSettings.fSOUNDEFFECTSVOLUME : 0;
 
 		// Audio sound setup
 		sndRocketLaunch = (AudioClip)Resources.Load("Audio/Sound/sndRocketLaunch");
@@ -53,20 +53,20 @@ public class scrRocket : MonoBehaviour {
 
 		/* Movement after firing
 		 * **************************************************************** */
-		if (currentState == enuRocketState.Boosting && fTimeOfFire > 0 && Time.time > fTimeOfFire + 4) {
+		if (currentState == enuRocketState.Boosting && fTimeOfFire > 0 && Time.time > fTimeOfFire + scrSettings.fROCKET_TIMEBOOSTLAST) {
 			// Start falling after boost expired
 			currentState = enuRocketState.Falling;
 			this.rigidbody.useGravity = true;
 			this.particleEmitter.emit = false;
 		}
 
-		if (currentState == enuRocketState.Falling && Time.time > fTimeOfFire + 4 + 1
+		if (currentState == enuRocketState.Falling && Time.time > fTimeOfFire + scrSettings.fROCKET_TIMEBOOSTLAST + 1
 						&& bBelongsToPlayer) {
 			Explode ();
 		}
 
 		// Remove rocket after 3 second of falling, if it didn't explode until then
-		if (currentState == enuRocketState.Falling && Time.time > fTimeOfFire + 4 + 3) {
+		if (currentState == enuRocketState.Falling && Time.time > fTimeOfFire + scrSettings.fROCKET_TIMEBOOSTLAST + 3) {
 			RemoveRocket();
 		}
 
@@ -81,15 +81,15 @@ public class scrRocket : MonoBehaviour {
 					Quaternion.LookRotation(objTarget.transform.position - this.transform.position),
 					0.1f);
 
-				this.rigidbody.AddForce(new Vector3(this.transform.forward.x * 50,
-													this.transform.forward.y * 50,
-													this.transform.forward.z * 50),
+				this.rigidbody.AddForce(new Vector3(this.transform.forward.x * scrSettings.fROCKET_BOOSTPOWER,
+													this.transform.forward.y * scrSettings.fROCKET_BOOSTPOWER,
+													this.transform.forward.z * scrSettings.fROCKET_BOOSTPOWER),
 										ForceMode.VelocityChange);
 			}
 
 			// Go straight of no target available
 			else {
-				this.rigidbody.AddForce(this.transform.forward.x * 50, 0, this.transform.forward.z * 50,
+				this.rigidbody.AddForce(this.transform.forward.x * scrSettings.fROCKET_BOOSTPOWER, 0, this.transform.forward.z * scrSettings.fROCKET_BOOSTPOWER,
 									ForceMode.Force);
 			}
 
@@ -126,11 +126,11 @@ public class scrRocket : MonoBehaviour {
 		// Physics stuff
 		objChildModel.collider.isTrigger = false;
 		this.rigidbody.isKinematic = false;
-		this.rigidbody.AddForce(new Vector3(vecHovercraftVelocity.normalized.x * 50,
-											0, vecHovercraftVelocity.normalized.z * 50),
+		this.rigidbody.AddForce(new Vector3(vecHovercraftVelocity.normalized.x * scrSettings.fROCKET_BOOSTPOWER,
+											0, vecHovercraftVelocity.normalized.z * scrSettings.fROCKET_BOOSTPOWER),
 								ForceMode.Impulse);
-		this.rigidbody.AddForce(new Vector3(this.transform.forward.x * 50,
-											0, this.transform.forward.z * 50),
+		this.rigidbody.AddForce(new Vector3(this.transform.forward.x * scrSettings.fROCKET_BOOSTPOWER,
+											0, this.transform.forward.z * scrSettings.fROCKET_BOOSTPOWER),
 								ForceMode.Impulse);
 
 		/* Finding nearest target
@@ -139,10 +139,10 @@ public class scrRocket : MonoBehaviour {
 
 			// Line from a little in front of the hovercraft to far in front of it.
 			Vector3 vStart = vecHovercraftPosition + (quaHovercraftRotation
-								* new Vector3 (0, 0, 5));
+								* new Vector3 (0, 0, scrSettings.fROCKET_LOCKONLINESTARTDISTANCE));
 			vStart.y = vecHovercraftPosition.y;
 			Vector3 vEnd = vecHovercraftPosition + (quaHovercraftRotation
-								 * new Vector3 (0, 0, 155));
+								 * new Vector3 (0, 0, scrSettings.fROCKET_LOCKONLINESTARTDISTANCE + scrSettings.fROCKET_LOCKONLINELENGTH));
 			vEnd.y = vecHovercraftPosition.y;
 			float iCurrentTargetValue = 0;
 			foreach (scrNetworkController.classPlayer objCurrentPlayerInfo in programController.NetworkController_.ListPlayers_) {
@@ -165,7 +165,7 @@ public class scrRocket : MonoBehaviour {
 				);
 
 				// Out of valid range
-				if (fCurrentDistanceValue > 250)
+				if (fCurrentDistanceValue > scrSettings.fROCKET_LOCKONMAXDISTANCE)
 					continue;
 
 				if (objTarget == null || fCurrentDistanceValue < iCurrentTargetValue) {

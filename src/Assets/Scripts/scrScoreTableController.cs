@@ -62,7 +62,7 @@ public class scrScoreTableController : MonoBehaviour
 			Vector2 vecScaleFactor = new Vector2(Screen.width/1680f, Screen.height/1050f);
 			GUIUtility.ScaleAroundPivot(vecScaleFactor, new Vector2(0, 0));
 
-			Rect rectBackground = new Rect(410, 0, 860, 1050);
+			Rect rectBackground = new Rect(410, 0, 860, scrSettings.iMENUHEIGHT);
 			GUI.DrawTexture(rectBackground, texBackground, ScaleMode.StretchToFill, true);
 
 			Rect rectTitleBar = new Rect(455, 30, 790, 135);

@@ -81,7 +81,7 @@ public class scrSingleMenuController : MonoBehaviour, scrIMenu
 		Rect rectImageTrack = new Rect(0, 0, 850, 850);
 		GUI.DrawTexture(rectImageTrack, arrTexLevels[objSettingbarTrack.currentChoice], ScaleMode.ScaleToFit, true);
 
-		Rect rectBackground = new Rect(0, 0, 1680, 1050);
+		Rect rectBackground = new Rect(0, 0, scrSettings.iMENUWIDTH, scrSettings.iMENUHEIGHT);
 		GUI.DrawTexture(rectBackground, texBackground, ScaleMode.ScaleToFit, true);
 
 		Rect rectTitleBar = new Rect(850, 25, 800, 140);

@@ -57,7 +57,7 @@ public class scrSplashScreenDF : MonoBehaviour
             if (this.guiTexture.color.a <= 0.0)
             {
                 this.guiTexture.color = new Color(this.guiTexture.color.r, this.guiTexture.color.g, this.guiTexture.color.b, 0.0f);
-                Application.LoadLevel("scnSplashScreenVG");
+                Application.LoadLevel(scrProgramController.strLVL_SPLASHSCREEN_VG);
             }
         }
     }

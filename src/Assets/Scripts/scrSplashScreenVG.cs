@@ -62,7 +62,7 @@ public class scrSplashScreenVG : MonoBehaviour
 			if (this.guiTexture.color.a <= 0.0)
 			{
 				this.guiTexture.color = new Color(this.guiTexture.color.r, this.guiTexture.color.g, this.guiTexture.color.b, 0.0f);
-				Application.LoadLevel("scnStartup");
+				Application.LoadLevel(scrProgramController.strLVL_STARTUP);
 			}
 		}
 	}

@@ -28,7 +28,7 @@ public class scrStartClock : MonoBehaviour {
         
 		//Sound
 		objAudioSource = audio;
-		objAudioSource.volume = (scrSettings.bSoundeffectsEnabled == false) ? 0.0f : 1.0f;
+		objAudioSource.volume = (scrSettings.bSoundeffectsEnabled == false) ? 0.0f : scrSettings.fSOUNDEFFECTSVOLUME;
 		sndCountdown1 = (AudioClip) Resources.Load("Audio/Sound/sndCountdown1");
 		sndCountdown2 = (AudioClip) Resources.Load("Audio/Sound/sndCountdown2");
 	}

@@ -68,7 +68,7 @@ public class scrTractionControl : MonoBehaviour {
 			bActive = false;
 		}
 		
-		if(Application.loadedLevelName == "scnGoldminevalley")
+		if(Application.loadedLevelName == scrProgramController.strLVL_GAMETRACK2)
 		{
 			iStartVertexNr = 1;	
 		}
@@ -137,7 +137,7 @@ public class scrTractionControl : MonoBehaviour {
 				return 0;	
 			}	
 		}		
-		for(int i=1; i<=20; i++)
+		for(int i=1; i<=scrSettings.iHOVER_TCALLOWEDGAP; i++)
 		{
 			if(GetNextVertex(iLastLegalVertexNr, i) == iNewVertexNr)
 			{

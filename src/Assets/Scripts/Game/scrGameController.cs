@@ -324,7 +324,7 @@ public class scrGameController : MonoBehaviour
         }
 
         // Start clock, player can start actually driving when clock is finished
-        startClock.StartClock(StartClockFinished, 5 - fSendingTime);   // 5 seconds time to start
+        startClock.StartClock(StartClockFinished, scrSettings.fWAITFORSTARTCLOCK - fSendingTime);   // 5 seconds time to start
 
         // Spawn this player's hovercraft
         if (bRunningMultiplayer)
@@ -422,7 +422,7 @@ public class scrGameController : MonoBehaviour
     {
         if (bRunningMultiplayer)
         {
-            if (Time.time > (fTimeLastPositionCheck + 0.2f))    // 5 times a second
+            if (Time.time > (fTimeLastPositionCheck + scrSettings.fINTERVALPOSITIONCHECK))    // 5 times a second
         {
                 if (currentRaceState == enuRaceState.Racing || currentRaceState == enuRaceState.NotStarted)
         {
@@ -506,7 +506,7 @@ public class scrGameController : MonoBehaviour
         }
 
         // Scaling according to screen resolution
-        Vector2 resizeMatrix = new Vector2(Screen.width / 1680f, Screen.height / 1050f);
+        Vector2 resizeMatrix = new Vector2(Screen.width / (float)scrSettings.iMENUWIDTH, Screen.height / (float)scrSettings.iMENUHEIGHT);
         GUIUtility.ScaleAroundPivot(resizeMatrix, new Vector2(0, 0));
 
          // Show game menu

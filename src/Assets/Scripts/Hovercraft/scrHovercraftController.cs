@@ -76,9 +76,9 @@ public class scrHovercraftController : MonoBehaviour {
     Component[] arrAudioSources = GetComponents(typeof(AudioSource));
     objAudioSource1 = (AudioSource) arrAudioSources[0];
     objAudioSource2 = (AudioSource) arrAudioSources[1];
-    objAudioSource1.volume = scrSettings.bSoundeffectsEnabled ? 1 : 0;
+    objAudioSource1.volume = scrSettings.bSoundeffectsEnabled ? scrSettings.fSOUNDEFFECTSVOLUME : 0;
     objAudioSource1.loop = true;
-    objAudioSource2.volume = scrSettings.bSoundeffectsEnabled ? 1 : 0;
+    objAudioSource2.volume = scrSettings.bSoundeffectsEnabled ? scrSettings.fSOUNDEFFECTSVOLUME : 0;
     sndEngine = (AudioClip) Resources.Load("Audio/Sound/sndEngine");
     
     // Load collision sounds
@@ -138,22 +138,22 @@ public class scrHovercraftController : MonoBehaviour {
         case 0:
           newWheelObject = new GameObject("WheelColliderFL");
           newWheelObject.transform.parent = transform;
-          newWheelObject.transform.localPosition = new Vector3(-0.35f, -0.2f, 0.45f);
+          newWheelObject.transform.localPosition = new Vector3(-0.35f, scrSettings.fHOVER_WHEELHEIGHT, 0.45f);
         break;
         case 1:
           newWheelObject = new GameObject("WheelColliderFR");
           newWheelObject.transform.parent = transform;
-          newWheelObject.transform.localPosition = new Vector3(0.35f, -0.2f, 0.45f);
+          newWheelObject.transform.localPosition = new Vector3(0.35f, scrSettings.fHOVER_WHEELHEIGHT, 0.45f);
         break;
         case 2:
           newWheelObject = new GameObject("WheelColliderRL");
           newWheelObject.transform.parent = transform;
-          newWheelObject.transform.localPosition = new Vector3(-0.35f, -0.2f, -0.45f);
+          newWheelObject.transform.localPosition = new Vector3(-0.35f, scrSettings.fHOVER_WHEELHEIGHT, -0.45f);
         break;
         case 3:
           newWheelObject = new GameObject("WheelColliderRR");
           newWheelObject.transform.parent = transform;
-          newWheelObject.transform.localPosition = new Vector3(0.35f, -0.2f, -0.45f);
+          newWheelObject.transform.localPosition = new Vector3(0.35f, scrSettings.fHOVER_WHEELHEIGHT, -0.45f);
         break;
       }
       newWheelObject.transform.localRotation = Quaternion.Euler(Vector3.zero);
@@ -185,19 +185,19 @@ public class scrHovercraftController : MonoBehaviour {
   
   void SetupWheelCollider(WheelCollider objWheelCollider) {
     objWheelCollider.center = Vector3.zero;
-    objWheelCollider.radius = 0.2f;
-    objWheelCollider.suspensionDistance = 0.1f;
+    objWheelCollider.radius = scrSettings.fHOVER_WHEELRADIUS;
+    objWheelCollider.suspensionDistance = scrSettings.fHOVER_WHEELSUSPDISTANCE;
     JointSpring wheelSpring = objWheelCollider.suspensionSpring;
-    wheelSpring.spring = 7000f;
-    wheelSpring.damper = 50;
-    wheelSpring.targetPosition = 0;
+    wheelSpring.spring = scrSettings.fHOVER_WHEELSUSPSPRING;
+    wheelSpring.damper = scrSettings.fHOVER_WHEELSUSPDAMPER;
+    wheelSpring.targetPosition = scrSettings.fHOVER_WHEELSUSPTARGET;
     objWheelCollider.suspensionSpring = wheelSpring;
-    objWheelCollider.mass = 1.1f;
+    objWheelCollider.mass = scrSettings.fHOVER_WHEELMASS;
     WheelFrictionCurve wheelFC = objWheelCollider.forwardFriction;
-    wheelFC.stiffness = 0.9f;
+    wheelFC.stiffness = scrSettings.fHOVER_WHEELFORWARDFRICTION;
     objWheelCollider.forwardFriction = wheelFC;
     wheelFC = objWheelCollider.sidewaysFriction;
-    wheelFC.stiffness = 0.04f;
+    wheelFC.stiffness = scrSettings.fHOVER_WHEELSIDEWAYFRICTION;
     objWheelCollider.sidewaysFriction = wheelFC;
   }
 #endregion
@@ -223,7 +223,7 @@ public class scrHovercraftController : MonoBehaviour {
       // Check for resets
       if(inputController.TimeOfLastInput < fTimeOfLastReset)
         fTimeOfLastTrackPoint = Time.time;
-      if(inputController.ResetCar || (fTimeOfLastTrackPoint > 0 && Time.time > fTimeOfLastTrackPoint + 2.5f)) {
+      if(inputController.ResetCar || (fTimeOfLastTrackPoint > 0 && Time.time > fTimeOfLastTrackPoint + scrSettings.fHOVER_TIMETOWAITTOFORCERESET)) {
         fTimeOfLastTrackPoint = Time.time;
         rigidbody.velocity = Vector3.zero;
         rigidbody.angularVelocity = Vector3.zero;
@@ -242,14 +242,14 @@ public class scrHovercraftController : MonoBehaviour {
     }
     
     // Complete the reset
-    if(fTimeOfReset > 0 && Time.time > fTimeOfReset + 0.7f) {
+    if(fTimeOfReset > 0 && Time.time > fTimeOfReset + scrSettings.fHOVER_TIMETOWAITAFTERRESET) {
       rigidbody.isKinematic = false;
       fTimeOfLastReset = Time.time;
       fTimeOfReset = 0;
       fTimeOfLastTrackPoint = Time.time;
     }
     
-    if(fTimeOfLastTurboApplied > 0 && Time.time > fTimeOfLastTurboApplied + 0.7f) {
+    if(fTimeOfLastTurboApplied > 0 && Time.time > fTimeOfLastTurboApplied + scrSettings.fHOVER_TIMETURBOLASTS) {
       fTimeOfLastTurboApplied = 0;
       fTurboFactorToApply = 0;
     }
@@ -267,33 +267,33 @@ public class scrHovercraftController : MonoBehaviour {
     float fInputSteering = 0.0f;
     if (ownedBy == enuOwnerShip.OwnedByPlayer) {
       // Set speed
-      fInputSpeed = inputController.BikeSpeed * 80f * (1 + Mathf.Max(Mathf.Min(1 - fVehicleSpeed / 30f, 1), 0) * 0.7f);
+      fInputSpeed = inputController.BikeSpeed * scrSettings.fHOVER_SPEEDFACTOR * (1 + Mathf.Max(Mathf.Min(1 - fVehicleSpeed / 30f, 1), 0) * scrSettings.fHOVER_SPEEDINCREASEFACTOR);
       // Set brake 1
-      fBrakeBackwardsForce = inputController.BrakePower * 100f;
+      fBrakeBackwardsForce = inputController.BrakePower * scrSettings.fHOVER_BRAKEFACTOR;
       // Set brake 2
-      fBrakeForwardsForce = inputController.BrakePower * 80f;
+      fBrakeForwardsForce = inputController.BrakePower * scrSettings.fHOVER_REVERSESPEEDFACTOR;
       // Set steering
-      fInputSteering = inputController.SteerDirection * (1 - Mathf.Min(fVehicleSpeed * 0.0305f, 0.7f)) * 30;
+      fInputSteering = inputController.SteerDirection * (1 - Mathf.Min(fVehicleSpeed * scrSettings.fHOVER_STEERDAMPER, 0.7f)) * scrSettings.fHOVER_STEERFACTOR;
       // Set extra speed for driving position
-      fInputSpeed = fInputSpeed * (1 + 0.1f * (-gameController.PositionFactor));
+      fInputSpeed = fInputSpeed * (1 + scrSettings.fHOVER_SB_FACTOR * (-gameController.PositionFactor));
       
       // Autobraking
       if(inputController.BrakePower < 1) {
-        Vector3 vecFirstBrakeVertex = tractionController.GetVertexPosition(tractionController.GetNextVertex(iCurrentTrackPoint, 17));
-        Vector3 vecSecondBrakeVertex = tractionController.GetVertexPosition(tractionController.GetNextVertex(iCurrentTrackPoint, 20));
-        Vector3 vecThirdBrakeVertex = tractionController.GetVertexPosition(tractionController.GetNextVertex(iCurrentTrackPoint, 30));
+        Vector3 vecFirstBrakeVertex = tractionController.GetVertexPosition(tractionController.GetNextVertex(iCurrentTrackPoint, scrSettings.fHOVER_AB_DIRLINESTARTPOINT));
+        Vector3 vecSecondBrakeVertex = tractionController.GetVertexPosition(tractionController.GetNextVertex(iCurrentTrackPoint, scrSettings.fHOVER_AB_DIRLINESTARTPOINT + scrSettings.fHOVER_AB_DIRLINELENGHT));
+        Vector3 vecThirdBrakeVertex = tractionController.GetVertexPosition(tractionController.GetNextVertex(iCurrentTrackPoint, scrSettings.fHOVER_AB_DIRLINESTARTPOINT + scrSettings.fHOVER_AB_DIRLINELENGHT + scrSettings.fHOVER_AB_POINTTOCHECK));
         Vector3 vecCendBrakeVertex = vecFirstBrakeVertex + ((vecSecondBrakeVertex - vecFirstBrakeVertex) * 20f);
         Vector3 vecNearestBrakePoint = scrHelper.GetClosestPointOnLine(vecFirstBrakeVertex, vecCendBrakeVertex, vecThirdBrakeVertex);
         float fDistanceToCorner = (vecThirdBrakeVertex - vecNearestBrakePoint).magnitude;
-        float fMaxBrakeSpeed = Mathf.Max(50 - (fDistanceToCorner * 11 * scrSettings.arrLevelAutoBrakeFactor[gameController.LevelIndex]), 15);
+        float fMaxBrakeSpeed = Mathf.Max(scrSettings.fHOVER_MAXSPEED - (fDistanceToCorner * scrSettings.fHOVER_AB_FACTOR * scrSettings.arrLevelAutoBrakeFactor[gameController.LevelIndex]), 15);
         if(fMaxBrakeSpeed < fVehicleSpeed) {
-          float fBrakeFactor = (fVehicleSpeed - fMaxBrakeSpeed) * 0.09f;
-          fBrakeBackwardsForce = 100 * fBrakeFactor;
+          float fBrakeFactor = (fVehicleSpeed - fMaxBrakeSpeed) * scrSettings.fHOVER_AB_BRAKEFACTOR;
+          fBrakeBackwardsForce = scrSettings.fHOVER_BRAKEFACTOR * fBrakeFactor;
         }
       }
       
     } else if (ownedBy == enuOwnerShip.OwnedByOpponent) {
-      fInputSpeed = struLastReceivedState.fBikeSpeed * 80f * (1 + Mathf.Max(Mathf.Min(1 - fVehicleSpeed / 30f, 1), 0) * 0.7f);
+      fInputSpeed = struLastReceivedState.fBikeSpeed * scrSettings.fHOVER_SPEEDFACTOR * (1 + Mathf.Max(Mathf.Min(1 - fVehicleSpeed / 30f, 1), 0) * scrSettings.fHOVER_SPEEDINCREASEFACTOR);
       fBrakeBackwardsForce = 0;
       fBrakeForwardsForce = 0;
       fInputSteering = 0;
@@ -305,7 +305,7 @@ public class scrHovercraftController : MonoBehaviour {
       // Change friction of wheel to corresponding forward speed
       WheelCollider wheelColliderObject = (WheelCollider) wheel;
       WheelFrictionCurve wheelFC = wheelColliderObject.sidewaysFriction;
-      wheelFC.stiffness = Mathf.Max(0.04f - Mathf.Abs(fVehicleSpeed) * 0.0005f, 0.002f);
+      wheelFC.stiffness = Mathf.Max(scrSettings.fHOVER_WHEELSIDEWAYFRICTION - Mathf.Abs(fVehicleSpeed) * scrSettings.fHOVER_FRICTIONDECREASEFACTOR, 0.002f);
       wheelColliderObject.sidewaysFriction = wheelFC;
       if(wheel.gameObject.transform.localPosition.z > 0) {
         // Check if in pregame, then pull handbrake full
@@ -342,14 +342,14 @@ public class scrHovercraftController : MonoBehaviour {
     }
     
     // Set dynamic angular drag to decrease the ease of turning while going faster
-    rigidbody.angularDrag = Mathf.Max(1.0f + fVehicleSpeed * 0.1f, 0);
+    rigidbody.angularDrag = Mathf.Max(1.0f + fVehicleSpeed * scrSettings.fHOVER_ANGULARDRAGINCREASEFACTOR, 0);
     
     if(fTurboFactorToApply > 0) {
       rigidbody.AddForce(transform.forward * fTurboFactorToApply);
     }
     
     // Increase engine sounds due to speed
-    objAudioSource1.pitch = (0.5f + Mathf.Abs(fVehicleSpeed) / 50f * 1.5f);
+    objAudioSource1.pitch = (0.5f + Mathf.Abs(fVehicleSpeed) / scrSettings.fHOVER_MAXSPEED * 1.5f);
   }
 #endregion
 #region Network functions
@@ -449,7 +449,7 @@ public class scrHovercraftController : MonoBehaviour {
   private void FirePowerUp(scrPowerupController.enuPowerUpType powerupToFire, Vector3 vecHovercraftPosition, Quaternion quaHovercraftRotation, Vector3 vecHovercraftVelocity) {
     hovercraftWeapon.FireWeapon(powerupToFire, vecHovercraftPosition, quaHovercraftRotation, vecHovercraftVelocity);
     if(powerupToFire == scrPowerupController.enuPowerUpType.Nitro) {
-      fTurboFactorToApply = 30000;
+      fTurboFactorToApply = scrSettings.fHOVER_TURBOFACTOR;
       fTimeOfLastTurboApplied = Time.time;
     }
   } 

@@ -46,7 +46,7 @@ public class scrHovercraftWeapon : MonoBehaviour {
   // Update is called once per frame
   void Update () {
     // Stop the nitro particles once the boost is over
-    if(fTimeNitroStarted > 0 && Time.time > fTimeNitroStarted + 0.7f + fExtraTimeOnNitroParticles) {
+    if(fTimeNitroStarted > 0 && Time.time > fTimeNitroStarted + scrSettings.fHOVER_TIMETURBOLASTS + fExtraTimeOnNitroParticles) {
       objParticleBoost.emit = false;
     }
   }

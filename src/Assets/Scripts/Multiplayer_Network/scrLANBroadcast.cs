@@ -44,7 +44,7 @@ public class scrLANBroadcast : MonoBehaviour
 				try
 				{
 					byte[] objMessage = Encoding.ASCII.GetBytes(strServerReady);
-					objUDPClient.Send(objMessage, objMessage.Length, new IPEndPoint(IPAddress.Parse(scrSettings.strLANAnnounceAddress), 50015));
+					objUDPClient.Send(objMessage, objMessage.Length, new IPEndPoint(IPAddress.Parse(scrSettings.strLANAnnounceAddress), scrSettings.iUDPPORTNUMBER));
 					fTimeLastMessageSent = Time.time;
 				}
 				catch(Exception)
@@ -176,7 +176,7 @@ public class scrLANBroadcast : MonoBehaviour
 		strMessage = scrSettings.currentLanguage.strMenuLobby_Waiting;
 		try
 		{
-			objUDPClient = new UdpClient(50015);
+			objUDPClient = new UdpClient(scrSettings.iUDPPORTNUMBER);
 			objUDPClient.EnableBroadcast = true;
 		}
 		catch(Exception)
@@ -184,7 +184,7 @@ public class scrLANBroadcast : MonoBehaviour
 			scrHelper.DebugLog("Broadcast: Error creating UDP Client");	
 			strMessage = scrSettings.currentLanguage.strMenuLobby_Error;	
 			currentState = enuState.Error;
-			scrHelper.DebugLog("Multi-player not possible: Could not create UDP Client (portnumber: [" + 50015 + "])", true);
+			scrHelper.DebugLog("Multi-player not possible: Could not create UDP Client (portnumber: [" + scrSettings.iUDPPORTNUMBER + "])", true);
 		}
 	}
 

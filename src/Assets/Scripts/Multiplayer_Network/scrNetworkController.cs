@@ -158,7 +158,7 @@ public class scrNetworkController : MonoBehaviour
 				RPC_StartGame(objStartPosition.position, objStartPosition.rotation.eulerAngles.y, new NetworkMessageInfo());
 			}
 			
-            objStartPosition.Translate(3.35f * (iPlayer % 2 != 0 ? 1 : -1), 0, -1.3f);
+            objStartPosition.Translate(scrSettings.fSTARTPOS_XDIST * (iPlayer % 2 != 0 ? 1 : -1), 0, -scrSettings.fSTARTPOS_ZDIST);
         }
         objStartPosition.position = vecStartPositionOriginal;
     }
@@ -272,7 +272,7 @@ public class scrNetworkController : MonoBehaviour
 	{
 		scrHelper.DebugLog("networkController: Broadcast orders to start server");
 		
-		connectionController.CreateServer(8, Connection_ServerInitialized);
+		connectionController.CreateServer(scrSettings.iMAXCONNECTIONS, Connection_ServerInitialized);
 	}
 	
 	// Connection --------------------------------------------------------------------------------------------
@@ -533,7 +533,7 @@ public class scrNetworkController : MonoBehaviour
 	
 	public void Program_CreateServer()
 	{
-		connectionController.CreateServer(8, Connection_ServerInitialized);
+		connectionController.CreateServer(scrSettings.iMAXCONNECTIONS, Connection_ServerInitialized);
 	}
 
 	public void program_StartAnnouncing()
