@@ -22,7 +22,7 @@ public static class scrSettings
     public const int iMENUWIDTH = 1680;
     public const int iMENUHEIGHT = 1050;
     #endregion
-    #region FireBoltController constants
+    #region HovercraftController constants
     public static scrCameraController.CameraModes initialCameraMode = scrCameraController.CameraModes.ThirdPerson;
     public static Vector3 vecHOVER_CENTEROFMASS = new Vector3(0f, -0.3f, 0f);
     public const bool bHOVER_FORCERESET = true;
@@ -66,7 +66,7 @@ public static class scrSettings
     public const int fCALS_MET = 7;
     public const int fCALS_WEIGHT = 65;
     #endregion
-    #region JetController constants
+    #region Rocket constants
     public const float fROCKET_LOCKONLINESTARTDISTANCE = 5f;
     public const float fROCKET_LOCKONLINELENGTH = 150f;
     public const float fROCKET_LOCKONMAXDISTANCE = 250f;

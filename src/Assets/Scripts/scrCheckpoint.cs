@@ -24,7 +24,7 @@ public class scrCheckpoint : MonoBehaviour {
 	}
 
 	void OnTriggerEnter(Collider otherCollider) {
-		if (((Component)otherCollider.transform).tag.Equals("tagHovercraft")) {
+		if (otherCollider.transform.tag.Equals("tagHovercraft")) {
 		}
 	}
 }

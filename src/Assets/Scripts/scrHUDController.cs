@@ -18,7 +18,7 @@ public class scrHUDController : MonoBehaviour
 
     void Start()
     {
-        // Controllers, found as the other race scripts do
+        // Controllers
         objGameController = ((scrProgramController)GameObject.FindGameObjectWithTag("tagProgramController").GetComponent(typeof(scrProgramController))).GameController_;
         objLapTimeClock = objGameController.LaptimeClock_;
 
@@ -60,8 +60,8 @@ public class scrHUDController : MonoBehaviour
     {
         if (objGameController.PlayerHovercraftController != null)
         {
-            Vector2 vecPivotPoint = new Vector2(Screen.width / 1680.0f, Screen.height / 1050.0f);
-            GUIUtility.ScaleAroundPivot(vecPivotPoint, new Vector2(0, 0));
+            Vector2 vecScaleFactor = new Vector2(Screen.width / (float)scrSettings.iMENUWIDTH, Screen.height / (float)scrSettings.iMENUHEIGHT);
+            GUIUtility.ScaleAroundPivot(vecScaleFactor, new Vector2(0, 0));
 
             GUI.DrawTexture(recMainGUI, texBackground, ScaleMode.StretchToFill, true);
             Rect recText = new Rect(recMainGUI.x + 30, recMainGUI.y + 30, recMainGUI.width - 100,

@@ -191,10 +191,10 @@ public class scrInputController : MonoBehaviour
 		  if (Time.time > fTimeOfLastInput + scrSettings.fTIMETOWAITABORTGAME - scrSettings.fTIMETOWAITMESSAGEABORTGAME)
 		   if(Network.peerType != NetworkPeerType.Server || programController.NetworkController_.ListPlayers_.Count < 2)
 		   {
-				Vector2 scaleX, scaleY;
-				scaleX = new Vector2(Screen.width / 1680.0f, Screen.height / 1050.0f);
-				scaleY = new Vector2(0, 0);
-				GUIUtility.ScaleAroundPivot(scaleX, scaleY);
+				Vector2 vecScale, vecPivot;
+				vecScale = new Vector2(Screen.width / (float)scrSettings.iMENUWIDTH, Screen.height / (float)scrSettings.iMENUHEIGHT);
+				vecPivot = new Vector2(0, 0);
+				GUIUtility.ScaleAroundPivot(vecScale, vecPivot);
 				
 				Rect rectHeader = new Rect (540.0f, 350.0f, 600.0f, 100.0f);
 				GUI.Label(rectHeader, scrSettings.currentLanguage.strGame_StillPlaying, objStyleNoInputHeader);

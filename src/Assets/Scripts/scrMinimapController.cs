@@ -114,9 +114,9 @@ public class scrMinimapController : MonoBehaviour
         fX = fDesiredX * fScaleX;
         fY = fDesiredY * fScaleY;
 
-        classMapDot[] lstMapDots2 = new classMapDot[lstMapDots.Count];
-        lstMapDots.CopyTo(lstMapDots2);
-        foreach (classMapDot objDot in lstMapDots2)
+        classMapDot[] arrMapDotsCopy = new classMapDot[lstMapDots.Count];
+        lstMapDots.CopyTo(arrMapDotsCopy);
+        foreach (classMapDot objDot in arrMapDotsCopy)
         {
             if (objDot.objVehicle == null)
             {

@@ -12,7 +12,6 @@ public class scrMinimapDot : MonoBehaviour {
                             bool bIsPlayer,
                             int iPlayerNumber)
     {
-        scrProgramController programController = (scrProgramController)GameObject.FindGameObjectWithTag("tagProgramController").GetComponent(typeof(scrProgramController));
         minimapController = objMiniMapController;
         objMapDot = objDot;
         this.gameObject.AddComponent(typeof(GUITexture));

@@ -145,7 +145,7 @@ public class scrPowerupController : MonoBehaviour
 		{
 			//Multiplayer
 			int iNumberOfPlayers = Mathf.Max(programController.NetworkController_.ListPlayers_.Count, 2);
-			float fPositionFactor = ((float)(iNumberOfPlayers - programController.GameController_.Position))/((float)(iNumberOfPlayers - 1));
+			float fPositionFactor = ((float)(iNumberOfPlayers - programController.GameController_.Position))/(iNumberOfPlayers - 1);
 			if(powerupType == enuPowerUpType.Nitro)
 			{
 				return 0.1f + ((1.0f - fPositionFactor) * 0.7f);	

@@ -341,8 +341,7 @@ public class scrProgramController : MonoBehaviour {
 	}
 #endregion
 	
-#region inputs from single/multi menu (in both: used by singleMenuController, lobbyController,
-#region also calls loadLevel()) and from lobby Back works indirect
+#region inputs from single/multi menu (in both: used by singleMenuController, lobbyController, also calls loadLevel()) and from lobby Back works indirect
 	
 	public void Single_BackPressed()
 	{
@@ -462,8 +461,6 @@ public class scrProgramController : MonoBehaviour {
 		networkController.Program_JoinServer(strIPOfServer);
 	}
 #endregion 
-
-#endregion
 
 #region Quit
 

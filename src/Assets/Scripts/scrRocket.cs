@@ -144,7 +144,7 @@ public class scrRocket : MonoBehaviour {
 			Vector3 vEnd = vecHovercraftPosition + (quaHovercraftRotation
 								 * new Vector3 (0, 0, scrSettings.fROCKET_LOCKONLINESTARTDISTANCE + scrSettings.fROCKET_LOCKONLINELENGTH));
 			vEnd.y = vecHovercraftPosition.y;
-			float iCurrentTargetValue = 0;
+			float fCurrentTargetValue = 0;
 			foreach (scrNetworkController.classPlayer objCurrentPlayerInfo in programController.NetworkController_.ListPlayers_) {
 
 				// Own hovercraft is no target
@@ -168,10 +168,10 @@ public class scrRocket : MonoBehaviour {
 				if (fCurrentDistanceValue > scrSettings.fROCKET_LOCKONMAXDISTANCE)
 					continue;
 
-				if (objTarget == null || fCurrentDistanceValue < iCurrentTargetValue) {
+				if (objTarget == null || fCurrentDistanceValue < fCurrentTargetValue) {
 					objTarget = objCurrentPlayerInfo.objVehicle;
 
-					iCurrentTargetValue = fCurrentDistanceValue;
+					fCurrentTargetValue = fCurrentDistanceValue;
 				}
 			}
 		}
@@ -214,7 +214,6 @@ public class scrRocket : MonoBehaviour {
 	private void Explode() {
 
 		// Apply explosive force to the surrounding hovercrafts
-		scrProgramController programController = (scrProgramController)GameObject.FindGameObjectWithTag("tagProgramController").GetComponent(typeof(scrProgramController));
 		programController.GameController_.ReportExplosion (this.transform.position, 1);
 
 		// Destroy rocket

@@ -59,7 +59,7 @@ public class scrScoreTableController : MonoBehaviour
 	void OnGUI () {
 		if (programController.GameController_.ShowScoreTable == true && programController.GameController_.ShowGameMenu == false && programController.GameController_.ShowWarningMenu == false)
 		{
-			Vector2 vecScaleFactor = new Vector2(Screen.width/1680f, Screen.height/1050f);
+			Vector2 vecScaleFactor = new Vector2(Screen.width/(float)scrSettings.iMENUWIDTH, Screen.height/(float)scrSettings.iMENUHEIGHT);
 			GUIUtility.ScaleAroundPivot(vecScaleFactor, new Vector2(0, 0));
 
 			Rect rectBackground = new Rect(410, 0, 860, scrSettings.iMENUHEIGHT);
@@ -72,7 +72,7 @@ public class scrScoreTableController : MonoBehaviour
 
 			for(int iCounter = 0; iCounter < programController.GameController_.listFinishedPlayers.Count; iCounter++)
 			{
-				scrGameController.struFinishedPlayer objFinished = (scrGameController.struFinishedPlayer)programController.GameController_.listFinishedPlayers[iCounter];
+				scrGameController.struFinishedPlayer objFinished = programController.GameController_.listFinishedPlayers[iCounter];
 
 				Rect rectBar = new Rect(535, 202 + 93 * iCounter, 695, 100);
 				GUI.DrawTexture(rectBar, texBar, ScaleMode.StretchToFill, true);

@@ -53,7 +53,7 @@ public class scrSingleMenuController : MonoBehaviour, scrIMenu
 
 		objSettingbarTrack = (scrMenuSettingBar) this.gameObject.AddComponent(typeof(scrMenuSettingBar));
 		objSettingbarTrack.Initialize(new Vector2(895, 220), scrSettings.currentLanguage.strMenu_Track, scrSettings.arrLevelNames,
-		                              UnityEngine.Random.RandomRange(0, scrSettings.arrLevelNames.Length), programController.AudioSource2);
+		                              Random.RandomRange(0, scrSettings.arrLevelNames.Length), programController.AudioSource2);
 
 		objSettingbarLapcount = (scrMenuSettingBar) this.gameObject.AddComponent(typeof(scrMenuSettingBar));
 		objSettingbarLapcount.Initialize(new Vector2(895, 320), scrSettings.currentLanguage.strMenu_Laps,
@@ -75,7 +75,7 @@ public class scrSingleMenuController : MonoBehaviour, scrIMenu
     }
 	
 	void OnGUI () {
-		Vector2 vecScaleFactor = new Vector2(Screen.width/1680f, Screen.height/1050f);
+		Vector2 vecScaleFactor = new Vector2(Screen.width/(float)scrSettings.iMENUWIDTH, Screen.height/(float)scrSettings.iMENUHEIGHT);
 		GUIUtility.ScaleAroundPivot(vecScaleFactor, new Vector2(0, 0));
 
 		Rect rectImageTrack = new Rect(0, 0, 850, 850);

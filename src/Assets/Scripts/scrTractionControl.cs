@@ -85,18 +85,18 @@ public class scrTractionControl : MonoBehaviour {
 	#region Update
 	void FixedUpdate ()
 	{
-		RaycastHit BreakInfo; //Information about a hit (where we hit, on which object...)	
+		RaycastHit objHitInfo; //Information about a hit (where we hit, on which object...)	
 		
 		if(bActive)
 		{
 			//Make a ray which detects where the hovercraft is
-			if(Physics.Raycast(objHovercraft.transform.position, Vector3.down, out BreakInfo, 30, iLayerMask))
+			if(Physics.Raycast(objHovercraft.transform.position, Vector3.down, out objHitInfo, scrSettings.iHOVER_TCRAYCASTLENGTH, iLayerMask))
 			{	
-				if(BreakInfo.triangleIndex != iLastPassedTriangle)
+				if(objHitInfo.triangleIndex != iLastPassedTriangle)
 				{
-					iLastPassedTriangle = BreakInfo.triangleIndex;
-					Mesh meshHit = ((MeshCollider)BreakInfo.collider).sharedMesh;
-					int[] arrVertices = {meshHit.triangles[BreakInfo.triangleIndex*3+0]+iStartVertexNr, meshHit.triangles[BreakInfo.triangleIndex*3+1]+iStartVertexNr, meshHit.triangles[BreakInfo.triangleIndex*3+2]+iStartVertexNr};
+					iLastPassedTriangle = objHitInfo.triangleIndex;
+					Mesh meshHit = ((MeshCollider)objHitInfo.collider).sharedMesh;
+					int[] arrVertices = {meshHit.triangles[objHitInfo.triangleIndex*3+0]+iStartVertexNr, meshHit.triangles[objHitInfo.triangleIndex*3+1]+iStartVertexNr, meshHit.triangles[objHitInfo.triangleIndex*3+2]+iStartVertexNr};
 					int iIndex = -1;
 					for(int i=0; i<3; i++)
 					{

@@ -35,12 +35,12 @@ public class scrWheelFriction : MonoBehaviour
 			}
 			else
 			{
-				scrHelper.DebugLog("scrTrackColliderSetup: No boxcollider found");	
+				scrHelper.DebugLog("scrWheelFriction: No boxcollider found");	
 			}
 		}
 		else
 		{
-			scrHelper.DebugLog("scrTrackColliderSetup: No boxcollider found");	
+			scrHelper.DebugLog("scrWheelFriction: No boxcollider found");	
 		}
 		
 		if(transform.parent.gameObject.collider != null)
@@ -51,12 +51,12 @@ public class scrWheelFriction : MonoBehaviour
 			}
 			else
 			{
-				scrHelper.DebugLog("scrTrackColliderSetup: No wheelcollider found at parent");	
+				scrHelper.DebugLog("scrWheelFriction: No wheelcollider found at parent");	
 			}
 		}
 		else
 		{
-			scrHelper.DebugLog("scrTrackColliderSetup: No wheelcollider found at parent");	
+			scrHelper.DebugLog("scrWheelFriction: No wheelcollider found at parent");	
 		}
 		
 		//Find rigidbody of the main hovercraft gameobject

@@ -478,9 +478,9 @@ public class scrGameController : MonoBehaviour
 
                             int iTrackPointsFrom50pcent = (iOwnPlayerTrackPoints - iAverageTrackPoints);
                             // each 12% of laplength is equal to a position difference of 1
-                            int iRange12pcent = (int)Mathf.Round(((float)scrTractionControl.NumberOfVertices * 0.12f));
+                            int iRange12pcent = (int)Mathf.Round(scrTractionControl.NumberOfVertices * scrSettings.fHOVER_SB_MAXDISTANCE);
 
-                            fPositionFactor = (float)iTrackPointsFrom50pcent / (float)iRange12pcent;
+                            fPositionFactor = (float)iTrackPointsFrom50pcent / iRange12pcent;
                             fPositionFactor = Mathf.Min(Mathf.Max(fPositionFactor, -1), 1); // Limit to -1 .. 1
                         }
                     }
@@ -825,12 +825,9 @@ public class scrGameController : MonoBehaviour
         /// <param name="b">Player 2</param>
         int IComparer<struFinishedPlayer>.Compare(struFinishedPlayer a, struFinishedPlayer b)
         {
-            struFinishedPlayer FPA = (struFinishedPlayer)a;
-            struFinishedPlayer FPB = (struFinishedPlayer)b;
-
-            if (FPA.fTime > FPB.fTime)
+            if (a.fTime > b.fTime)
 			    return (1);
-			if (FPA.fTime < FPB.fTime)
+			if (a.fTime < b.fTime)
 			    return (-1);
 			return (0);
         }

@@ -311,32 +311,32 @@ public class scrHovercraftController : MonoBehaviour {
         // Check if in pregame, then pull handbrake full
         if(gameController.CurrentRaceState_ != scrGameController.enuRaceState.Racing) {
           wheelColliderObject.motorTorque = 0;
-          wheelColliderObject.brakeTorque = 70;
+          wheelColliderObject.brakeTorque = scrSettings.fHOVER_BRAKEFACTOR * (1 - scrSettings.fHOVER_BRAKEFRONTREARRATIO);
         } else {
-          ((WheelCollider) wheel).steerAngle = fInputSteering;
-          fGivenSteerDirection = ((WheelCollider) wheel).steerAngle;
-          ((WheelCollider) wheel).motorTorque = fInputSpeed * 0;
+          wheelColliderObject.steerAngle = fInputSteering;
+          fGivenSteerDirection = wheelColliderObject.steerAngle;
+          wheelColliderObject.motorTorque = fInputSpeed * (1 - scrSettings.fHOVER_MOTORFRONTREARRATIO);
           if(fBrakeBackwardsForce > 0 && fVehicleSpeed >= 0.1f)
-            ((WheelCollider) wheel).brakeTorque = fBrakeBackwardsForce * 0.7f;
+            wheelColliderObject.brakeTorque = fBrakeBackwardsForce * (1 - scrSettings.fHOVER_BRAKEFRONTREARRATIO);
           else
-            ((WheelCollider) wheel).brakeTorque = 0f;
+            wheelColliderObject.brakeTorque = 0f;
         }
       } else {
         // Check if in pregame, then pull handbrake full
         if(gameController.CurrentRaceState_ != scrGameController.enuRaceState.Racing) {
           wheelColliderObject.motorTorque = 0;
-          wheelColliderObject.brakeTorque = 30.000002f;
+          wheelColliderObject.brakeTorque = scrSettings.fHOVER_BRAKEFACTOR * scrSettings.fHOVER_BRAKEFRONTREARRATIO;
         } else {
-          ((WheelCollider) wheel).motorTorque = fInputSpeed * 1;
+          wheelColliderObject.motorTorque = fInputSpeed * scrSettings.fHOVER_MOTORFRONTREARRATIO;
           if(fBrakeBackwardsForce > 0) {
             // Create reverse if going slow...
             if(fVehicleSpeed < 0.1f) {
-              ((WheelCollider) wheel).brakeTorque = 0f;
-              ((WheelCollider) wheel).motorTorque = fBrakeForwardsForce * -1;
+              wheelColliderObject.brakeTorque = 0f;
+              wheelColliderObject.motorTorque = fBrakeForwardsForce * -1;
             } else
-              ((WheelCollider) wheel).brakeTorque = fBrakeBackwardsForce * 0.3f;
+              wheelColliderObject.brakeTorque = fBrakeBackwardsForce * scrSettings.fHOVER_BRAKEFRONTREARRATIO;
           } else
-              ((WheelCollider) wheel).brakeTorque = 0f;
+              wheelColliderObject.brakeTorque = 0f;
         }
       }
     }
