@@ -1,4 +1,4 @@
-// Job 7 of DESIGN.md: the connection test after the start decides the multiplayer buttons.
+// The connection test after the start decides the multiplayer buttons.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Jobs 1-6 and 8 of DESIGN.md: the start, the main menu, help and the single-player menu.
+// The start, the main menu, help and the single-player menu.
 using System.Linq;
 using UnityEngine;
 using Xunit;

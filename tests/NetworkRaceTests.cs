@@ -1,5 +1,5 @@
-// Jobs 12, 19, 24 and 25 of DESIGN.md with networking: this process is the server on the machine's side
-// of the test hosts' bridge, the other copies run on a test host of their own.
+// Races with networking (score table, in-race menu, multiplayer race, disconnects): this process is
+// the server on the machine's side of the test hosts' bridge, the other copies run on a test host of their own.
 using System.Linq;
 using UnityEngine;
 using Xunit;

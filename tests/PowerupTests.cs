@@ -1,4 +1,4 @@
-// Job 13 of DESIGN.md: pickups, the chance rules, nitro, rocket and dice.
+// Power-ups: pickups, the chance rules, nitro, rocket and dice.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;

@@ -1,4 +1,5 @@
-// Jobs 9-20 and 26 of DESIGN.md on the fixture level, each race started from the single-player menu.
+// Races on the fixture level (start clock, driving, laps and finish, score table), each started from
+// the single-player menu.
 using System.Linq;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// Jobs 14-20 and 26 of DESIGN.md on the fixture level: HUD, minimap, camera, wheel friction,
+// The race view on the fixture level: HUD, minimap, camera, wheel friction,
 // propeller and shadow, the in-race menu, idle handling and the debug overlay.
 using System.Linq;
 using UnityEngine;

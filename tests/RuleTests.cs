@@ -1,4 +1,4 @@
-// Rules the race jobs rest on: track point stepping and acceptance, closest point on a line,
+// Rules the races rest on: track point stepping and acceptance, closest point on a line,
 // lap time formatting and the power-up numbers sent over the network.
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,5 @@
-// Jobs 21-23 and 25 of DESIGN.md between two copies of the start, each on a test host of its own.
+// LAN lobbies (create, find and join, settings, disconnects) between two copies of the start, each on
+// a test host of its own.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
