@@ -409,7 +409,7 @@ public class scrGameController : MonoBehaviour
         // Calculate burned calories
         if (Time.time > (fTimeLastCaloriesUpdate + 1.0f)) // Every second
         {
-            fBurnedCalories += (45.5f / 360.0f) * programController.InputController_.BikeSpeed;
+            fBurnedCalories += (scrSettings.fCALS_MET * scrSettings.fCALS_WEIGHT / 3600.0f) * programController.InputController_.BikeSpeed;
             fTimeLastCaloriesUpdate = Time.time;
         }
     }
