@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class scrStartClock : MonoBehaviour {
 	
-	private string[] strClockSteps = {"3", "2", "1", scrSettings.currentLanguage.strGame_Go};
+	private string[] arrClockSteps = {"3", "2", "1", scrSettings.currentLanguage.strGame_Go};
 	private AudioSource objAudioSource;
 	private AudioClip sndCountdown1;
 	private AudioClip sndCountdown2;
@@ -66,14 +66,14 @@ public class scrStartClock : MonoBehaviour {
 		iCurrentStep++;
 		fTimeOfLastStep = Time.time;
 		//Display new step
-		if (iCurrentStep >= 0 && iCurrentStep < strClockSteps.Length)
+		if (iCurrentStep >= 0 && iCurrentStep < arrClockSteps.Length)
 		{
-			guiText.text = strClockSteps[iCurrentStep];
-			if (iCurrentStep == strClockSteps.Length-1)
+			guiText.text = arrClockSteps[iCurrentStep];
+			if (iCurrentStep == arrClockSteps.Length-1)
 			{
 				methodToCall();
 			}
-			if (iCurrentStep <= strClockSteps.Length-2)
+			if (iCurrentStep <= arrClockSteps.Length-2)
 			{
 				objAudioSource.clip = sndCountdown1;
 			}
@@ -84,7 +84,7 @@ public class scrStartClock : MonoBehaviour {
 			objAudioSource.Play();
 		}
 		//End display steps
-		else if (iCurrentStep >= strClockSteps.Length)
+		else if (iCurrentStep >= arrClockSteps.Length)
 		{
 			guiText.text = "";
 			currentState = enuClockState.NotActive;
