@@ -84,10 +84,16 @@ public class MenuTests : GameTest
 		Assert.Equal(scrProgramController.enuProgramState.Help, ProgramController.ProgramState_);
 		Assert.True(ShowsTexture("texHelpBack1NL"));
 		Assert.False(Shows("Nieuw spel"));
+		// left within a second of the main menu: no search for servers outside it
+		Run(1.1f);
+		scrLANBroadcast objBroadcast = ProgramController.NetworkController_._LANBroadcast;
+		Assert.Equal(scrLANBroadcast.enuState.NotActive, objBroadcast.currentState);
 		Tap(KeyCode.Space);
 		Run(0.1f);
 		Assert.Equal(scrProgramController.enuProgramState.MainMenu, ProgramController.ProgramState_);
 		Assert.True(Shows("Nieuw spel"));
+		Run(1);
+		Assert.Equal(scrLANBroadcast.enuState.Searching, objBroadcast.currentState);
 	}
 
 	[Fact]

@@ -39,6 +39,12 @@ public class RaceViewTests : RaceTest
 		Run(0.1f);
 		Assert.Empty(EngineHost.Drawn.Where(d => d.Texture == "texHUDMapOppDotRed"));
 		Assert.Single(EngineHost.Drawn.Where(d => d.Texture == "texHUDMapPlayerDot" + strColor));
+		// a map whose parent holds no minimap controller stays where it is
+		GameObject objLooseMap = new GameObject("LooseMap");
+		objLooseMap.transform.parent = new GameObject("NoMinimap").transform;
+		objLooseMap.AddComponent(typeof(GUITexture));
+		objLooseMap.AddComponent(typeof(scrPositionMap));
+		Assert.DoesNotContain("Exception", Printed(() => Run(0.1f)));
 	}
 
 	[Fact]
@@ -97,12 +103,13 @@ public class RaceViewTests : RaceTest
 		Transform objPropeller = Craft.transform.FindChild("Propeller");
 		float fBefore = objPropeller.localRotation.eulerAngles.z;
 		EngineHost.Frame(fSTEP);
-		Assert.Equal((fBefore - 5 + 360) % 360, objPropeller.localRotation.eulerAngles.z, 2);
+		// idle: 5 degrees a second
+		Assert.Equal((fBefore - 5 * fSTEP + 360) % 360, objPropeller.localRotation.eulerAngles.z, 2);
 		Input.Press(KeyCode.UpArrow);
 		Run(1);
 		fBefore = objPropeller.localRotation.eulerAngles.z;
 		EngineHost.Frame(fSTEP);
-		Assert.Equal((fBefore - 1000 * fSTEP - 5 + 720) % 360, objPropeller.localRotation.eulerAngles.z, 2);
+		Assert.Equal((fBefore - 1005 * fSTEP + 720) % 360, objPropeller.localRotation.eulerAngles.z, 2);
 		Craft.transform.position = new Vector3(3, 2, 4);
 		EngineHost.Frame(fSTEP);
 		Transform objShadow = Craft.transform.FindChild("Shadow");

@@ -55,7 +55,7 @@ public class scrMenuSettingBar : MonoBehaviour
 		get 
 		{ 
 			//If current choice lies within the array:
-			if(arrTextOptions.Length >=  iCurrentChoice)
+			if(arrTextOptions != null && arrTextOptions.Length > iCurrentChoice)
 			{
 				//Return current choice as a string
 				return arrTextOptions[iCurrentChoice];

@@ -17,6 +17,7 @@ public class scrPositionMap : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+        if(minimapController == null) return;
         this.transform.localPosition = new Vector3(minimapController.X, minimapController.Y, 0.01f);
         this.transform.localScale = new Vector3(minimapController.ScaleX, minimapController.ScaleY, 0);
 	}

@@ -153,6 +153,8 @@ public class scrProgramController : MonoBehaviour {
 	
 	IEnumerator WaitAndStartSearchingServers() {
 		yield return new WaitForSeconds (1);
+		//The main menu may have been left in the meantime
+		if (programState != enuProgramState.MainMenu) yield break;
 		networkController.Program_StartSearchingServers();
 		scrHelper.DebugLog("Load MainMenu");
 	}

@@ -25,7 +25,7 @@ public class scrPropeller : MonoBehaviour
 	{
 		Vector3 vecRotation = transform.localRotation.eulerAngles;
 	    transform.localRotation = Quaternion.Euler(vecRotation.x,vecRotation.y,
-			vecRotation.z - fPropellerSpeed * objHovercraft.GetPropellerSpeed() * Time.deltaTime - fIdleSpeed);
+			vecRotation.z - fPropellerSpeed * objHovercraft.GetPropellerSpeed() * Time.deltaTime - fIdleSpeed * Time.deltaTime);
 	}
 	#endregion
 	#endregion
