@@ -167,6 +167,30 @@ public class NetworkRaceTests : RaceTest
 		}
 	}
 
+	// Clients that connect and go again without a word: one before its number reached it,
+	// one that is the last not ready while the track loads (the race starts without waiting out the 30 s)
+	[Fact]
+	public void ClientsGoneEarlyAreRemovedAndHoldUpNoStart()
+	{
+		CreateServer();
+		System.Net.Sockets.TcpClient objClient = new System.Net.Sockets.TcpClient("127.0.0.1", scrSettings.iLISTENPORTNUMBER);
+		RunRealTime(() => Network.connections.Length == 1, 5);
+		Assert.Equal(new[] { 0, 1 }, Numbers());
+		objClient.Close();
+		RunRealTime(() => Network.connections.Length == 0, 5);
+		Run(0.1f);
+		Assert.Equal(new[] { 0 }, Numbers());
+		objClient = new System.Net.Sockets.TcpClient("127.0.0.1", scrSettings.iLISTENPORTNUMBER);
+		RunRealTime(() => Numbers().Length == 2 && Shows("START"), 5);
+		LobbyStart();
+		float fStart = Time.time;
+		RunRealTime(() => Time.time > fStart + 3, 4);
+		objClient.Close();
+		RunRealTime(() => GameController.CurrentRaceState_ == scrGameController.enuRaceState.Racing, 12);
+		Assert.True(Time.time - fStart < 20);
+		Assert.Equal(new[] { 0 }, Numbers());
+	}
+
 	[Fact]
 	public void FailedJoinShowsPopup()
 	{

@@ -329,6 +329,7 @@ public class scrNetworkController : MonoBehaviour
 		
 		classPlayer objP = new classPlayer();
 		objP.iNumber = iNewPlayer;
+		objP.objNetworkPlayer = objPlayer;
 		lstPlayers.Add(objP);
 		
 		networkView.RPC("RPC_SetPlayerNumber", objPlayer, iNewPlayer);
@@ -445,7 +446,8 @@ public class scrNetworkController : MonoBehaviour
 		{
 			if(lstPlayersNotReady.Count > 0)
 			{
-				lstPlayersNotReady.Remove(objDisconnectedPlayer.objNetworkPlayer);
+				//A leaving player holds up no start
+				PlayerReadyLoadingLevel(objDisconnectedPlayer.objNetworkPlayer);
 			}
 		}	
 		
